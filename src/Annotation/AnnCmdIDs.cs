@@ -102,6 +102,24 @@ namespace DravoTec.WinForms.Annotation
 		Capture           = 0x8000,		//*Enable object manipulation; start dragging
 
 		Cursor            = 0x000F,		// Mask obtaining the cursor type from the hit code	   
+
+		// Cursor types, indexes into AnnotationList's cursor array.
+		CursorSizeAll     = 1,
+		CursorSizeWE      = 2,
+		CursorSizeNS      = 3,
+		CursorSizeNWSE    = 4,
+		CursorSizeNESW    = 5,
+		Destroyn          = 6,		// Cross cursor
+		Inside            = Select,		// A pixel of the shape was hit
+		Right             = SizeRight,
+		Bottom            = SizeDown,
+		SizeHoriz         = SizeLeft | SizeRight,		// both edges shift: the object moves
+		SizeVert          = SizeUp | SizeDown,
+		HitEndpoint1      = SizeLeft | SizeUp,		// start of a line
+		HitEndpoint2      = SizeRight | SizeDown,		// end of a line
+		Polygon           = Size,		// with MoveCtrl and MoveShift: a vertex moves by (dx, dy)
+		MoveCtrl          = SizeRight,
+		MoveShift         = SizeDown,
 	}
 
 	public enum ObjType

@@ -205,9 +205,9 @@ namespace DravoTec.WinForms.Annotation
 
 			this.Draw(gx, this.FillBrush, this.BorderPen, r, this.m_cornerRadius, this.m_cornerRadius);
 
-			if (!hitTest && this.m_background != null)
+			if (!hitTest && this.text != null)
 			{
-				this.PaintGradient(gx);
+				this.Paint(gx);
 			}
 		}
 

@@ -686,8 +686,8 @@ namespace DravoTec.WinForms.Annotation {
 		#region IPersistable Members
 
 		void IPersistable.Serialize(bool serializing, IPersistBase pb) {
-			AnnotationHelper.PersistRect(serializing, pb, "Paint", ref paintAreaRectangle);
-			AnnotationHelper.PersistRect(serializing, pb, "Draw", ref drawAreaRectangle);
+			AnnotationHelper.SerializeRect(serializing, pb, "Paint", ref paintAreaRectangle);
+			AnnotationHelper.SerializeRect(serializing, pb, "Draw", ref drawAreaRectangle);
 		}
 
 		#endregion

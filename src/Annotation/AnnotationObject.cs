@@ -52,7 +52,7 @@ namespace DravoTec.WinForms.Annotation
 		{
 			Selected = false;
 			AttachInfo = null;
-			EnableFlags = LevelKind.Level0 | LevelKind.Level1;
+			EnableFlags = LevelKind.Level1 | LevelKind.Level2;
 			BackColor = Color.Transparent;
 			BorderLine = new Line( ElementColor.Line );
 			BorderLine.Color = Color.Black;
@@ -912,7 +912,7 @@ namespace DravoTec.WinForms.Annotation
  			Rectangle rectClient = new Rectangle( 0, 0, memberControl.Bounds.Width, memberControl.Bounds.Height );
 			Rectangle rectContainer = Rectangle.Intersect( rect, rectClient );
 
-			if( AnnotationHelper.IsEmptyRect( rectContainer ) )
+			if( AnnotationHelper.IsEmpty( rectContainer ) )
 				return;
 
 			// On Windows Vista and later the control is refreshed and a plain black frame is
@@ -1126,7 +1126,7 @@ namespace DravoTec.WinForms.Annotation
 			{
 				if( modTypeChanged )
 				{
-					AnnotationHelper.OffsetRect( ref ObjectRect, from, to );
+					AnnotationHelper.TranslateCoords( ref ObjectRect, from, to );
 					CommitBounds( false );
 				}
 
@@ -1235,7 +1235,7 @@ namespace DravoTec.WinForms.Annotation
 			pers.Serialize( "BackColor", ref BackColor );
 
 			BorderLine = (Line) pers.Serialize( "Border", BorderLine );
-			EnableFlags = (LevelKind) pers.Serialize( "Enable", EnableFlags, LevelKind.Level0 | LevelKind.Level1 );
+			EnableFlags = (LevelKind) pers.Serialize( "Enable", EnableFlags, LevelKind.Level1 | LevelKind.Level2 );
 			LinkValue = (Link) pers.Serialize( "Link", LinkValue );
 			pers.Serialize( "Visible", ref VisibleFlag, true );
 			pers.Serialize( "PaintBefore", ref PaintBeforeFlag, false );

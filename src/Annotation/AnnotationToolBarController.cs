@@ -88,7 +88,7 @@ namespace DravoTec.WinForms.Annotation
                 case AnnCommandID.FirstCommand:
                     // nID2 indexes objectTypes, so the shape buttons must keep the same order as
                     // the array built in CreateToolBar.
-                    this.annotations.List.bh = this.objectTypes[e.nID2];
+                    this.annotations.List.AnnotationType = this.objectTypes[e.nID2];
                     return;
 
                 case AnnCommandID.FillColor:
@@ -97,21 +97,21 @@ namespace DravoTec.WinForms.Annotation
                     {
                         // The second argument is true only for 0x6509, which separates the fill
                         // colour from the border colour.
-                        this.annotations.List.a(e.nID2, e.nID == 0x6509);
+                        this.annotations.List.SetPaletteColor(e.nID2, e.nID == 0x6509);
                     }
                     return;
 
                 case AnnCommandID.Cut:
                     // Cut is a copy to the clipboard followed by the same delete as the Delete
                     // command.
-                    this.annotations.List.j();
-                    this.annotations.List.e();
+                    this.annotations.List.CopyToClipboard();
+                    this.annotations.List.DeleteSelected();
                     this.annotations.OnSelectionDeleted();
                     this.UpdateCommandStates();
                     return;
 
                 case AnnCommandID.Copy:
-                    this.annotations.List.j();
+                    this.annotations.List.CopyToClipboard();
                     this.UpdateCommandStates();
                     // Copy has just filled the clipboard, so Paste is re-checked here.
                     this.CanPaste();
@@ -122,58 +122,58 @@ namespace DravoTec.WinForms.Annotation
                     // was last updated.
                     if (this.CanPaste())
                     {
-                        this.annotations.List.f();
+                        this.annotations.List.PasteFromClipboard();
                         this.annotations.OnSelectionChanged();
                         this.UpdateCommandStates();
                     }
                     return;
 
                 case AnnCommandID.BringToFront:
-                    this.annotations.List.k();
+                    this.annotations.List.SyncListWithSelection();
                     return;
 
                 case AnnCommandID.SendToBack:
-                    this.annotations.List.n();
+                    this.annotations.List.SyncSelectionWithList();
                     return;
 
                 case AnnCommandID.Group:
-                    this.annotations.List.g();
+                    this.annotations.List.GroupSelected();
                     this.annotations.OnSelectionChanged();
                     this.UpdateCommandStates();
                     return;
 
                 case AnnCommandID.Ungroup:
-                    this.annotations.List.l();
+                    this.annotations.List.UngroupSelected();
                     this.annotations.OnSelectionChanged();
                     this.UpdateCommandStates();
                     return;
 
                 case AnnCommandID.FlipVertical:
-                    this.annotations.List.a(true);
-                    this.annotations.List.q.a(false, -1);
-                    this.annotations.List.a(false);
+                    this.annotations.List.ResetSelectionState(true);
+                    this.annotations.List.Selection.ApplyState(false, -1);
+                    this.annotations.List.ResetSelectionState(false);
                     return;
 
                 case AnnCommandID.FlipHorizontal:
-                    this.annotations.List.a(true);
-                    this.annotations.List.q.a(true, -1);
-                    this.annotations.List.a(false);
+                    this.annotations.List.ResetSelectionState(true);
+                    this.annotations.List.Selection.ApplyState(true, -1);
+                    this.annotations.List.ResetSelectionState(false);
                     return;
 
                 case AnnCommandID.RotateRight:
-                    this.annotations.List.a(true);
-                    this.annotations.List.q.a(true, Point.Empty);
-                    this.annotations.List.a(false);
+                    this.annotations.List.ResetSelectionState(true);
+                    this.annotations.List.Selection.ApplyPoint(true, Point.Empty);
+                    this.annotations.List.ResetSelectionState(false);
                     return;
 
                 case AnnCommandID.RotateLeft:
-                    this.annotations.List.a(true);
-                    this.annotations.List.q.a(false, Point.Empty);
-                    this.annotations.List.a(false);
+                    this.annotations.List.ResetSelectionState(true);
+                    this.annotations.List.Selection.ApplyPoint(false, Point.Empty);
+                    this.annotations.List.ResetSelectionState(false);
                     return;
 
                 case AnnCommandID.Detach:
-                    this.annotations.List.q.a((AttachMode) e.nID2);
+                    this.annotations.List.Selection.SetAttachMode((AttachMode) e.nID2);
                     return;
 
                 case AnnCommandID.Lock:
@@ -182,13 +182,13 @@ namespace DravoTec.WinForms.Annotation
                         // UpdateCommandStates reads a missing Level1 as locked. Otherwise both
                         // levels are set again.
                         LevelKind enable = this.commands[0x651A].Checked ? LevelKind.Level2 : (LevelKind.Level1 | LevelKind.Level2);
-                        this.annotations.List.q.a(StdAttr.Enable, 0, enable);
+                        this.annotations.List.Selection.SetAttribute(StdAttr.Enable, 0, enable);
                         this.UpdateCommandStates();
                         return;
                     }
 
                 case AnnCommandID.Delete:
-                    this.annotations.List.e();
+                    this.annotations.List.DeleteSelected();
                     this.annotations.OnSelectionDeleted();
                     this.UpdateCommandStates();
                     return;
@@ -198,8 +198,8 @@ namespace DravoTec.WinForms.Annotation
                     {
                         // The sub-item index is zero-based and widths start at 1, so index 2 gives
                         // a 3-pixel border.
-                        this.annotations.List.q.a(StdAttr.BorderWidth, 0, e.nID2 + 1);
-                        this.annotations.List.a(true);
+                        this.annotations.List.Selection.SetAttribute(StdAttr.BorderWidth, 0, e.nID2 + 1);
+                        this.annotations.List.ResetSelectionState(true);
                     }
                     else if (e.nNotify == CommandEventNotify.GetSize)
                     {
@@ -213,8 +213,8 @@ namespace DravoTec.WinForms.Annotation
                     {
                         // As in DrawBorderSample, the sub-item index is taken as the DashStyle
                         // value.
-                        this.annotations.List.q.a(StdAttr.BorderStyle, 0, (DashStyle) e.nID2);
-                        this.annotations.List.a(true);
+                        this.annotations.List.Selection.SetAttribute(StdAttr.BorderStyle, 0, (DashStyle) e.nID2);
+                        this.annotations.List.ResetSelectionState(true);
                     }
                     else if (e.nNotify == CommandEventNotify.GetSize)
                     {
@@ -227,7 +227,7 @@ namespace DravoTec.WinForms.Annotation
                     {
                         // The cast throws when the first selected object is not text; the empty
                         // catch turns that, and any dialog failure, into doing nothing.
-                        AnnotationText text = (AnnotationText) this.annotations.List.q[0];
+                        AnnotationText text = (AnnotationText) this.annotations.List.Selection[0];
                         FontDialog dialog = new FontDialog();
                         dialog.ShowColor = true;
                         dialog.Color = text.TextColor;
@@ -249,7 +249,7 @@ namespace DravoTec.WinForms.Annotation
                     {
                         // The cast throws when the first selected object is not a picture; the
                         // empty catch ignores that and any load failure.
-                        AnnotationPicture picture = (AnnotationPicture) this.annotations.List.q[0];
+                        AnnotationPicture picture = (AnnotationPicture) this.annotations.List.Selection[0];
                         OpenFileDialog dialog2 = new OpenFileDialog();
                         dialog2.Filter = this.annotations.GetString("PictureFilter");
                         if (dialog2.ShowDialog() == DialogResult.OK)
@@ -399,14 +399,14 @@ namespace DravoTec.WinForms.Annotation
                 return false;
             }
             this.annotations.OnInternalCommand(args);
-            // Built-in handling goes ahead unless the internal command handler set args.b.
-            return !args.b;
+            // Built-in handling goes ahead unless the internal command handler set args.Handled.
+            return !args.Handled;
         }
 
         internal void UpdateCommandStates()
         {
             // objectTypes[0] is null, so a null current type checks the first button, 0x6500.
-            int typeIndex = ((IList) this.objectTypes).IndexOf(this.annotations.List.bh);
+            int typeIndex = ((IList) this.objectTypes).IndexOf(this.annotations.List.AnnotationType);
             if (typeIndex >= 0)
             {
                 this.commands[0x6500 + typeIndex].Checked = true;
@@ -414,10 +414,10 @@ namespace DravoTec.WinForms.Annotation
             // Both levels start set and are ANDed over every selected object, so one object
             // lacking a level clears it for the whole selection.
             LevelKind enable = LevelKind.Level1 | LevelKind.Level2;
-            bool hasSelection = this.annotations.List.i();
+            bool hasSelection = this.annotations.List.HasSelection();
             if (hasSelection)
             {
-                foreach (AnnotationObject obj in this.annotations.List.q)
+                foreach (AnnotationObject obj in this.annotations.List.Selection)
                 {
                     LevelKind objectEnable = (LevelKind) obj.GetAttribute(StdAttr.Enable, 0);
                     enable &= objectEnable;
@@ -442,7 +442,7 @@ namespace DravoTec.WinForms.Annotation
             bool colorsEnabled = (enable & LevelKind.Level2) != 0;
             this.commands[0x6509].Enabled = colorsEnabled;
             this.commands[0x650A].Enabled = colorsEnabled;
-            bool multipleSelected = this.annotations.List.m();
+            bool multipleSelected = this.annotations.List.HasMultipleSelected();
             // Palettes show a colour only for a single selected object, or for the defaults used
             // by new objects when nothing is selected.
             if (!hasSelection || !multipleSelected)
@@ -451,14 +451,14 @@ namespace DravoTec.WinForms.Annotation
                 Color borderColor;
                 if (hasSelection)
                 {
-                    AnnotationObject first = this.annotations.List.q[0];
+                    AnnotationObject first = this.annotations.List.Selection[0];
                     fillColor = first.Color;
                     borderColor = first.Border.Color;
                 }
                 else
                 {
-                    fillColor = this.annotations.List.bi;
-                    borderColor = this.annotations.List.bj;
+                    fillColor = this.annotations.List.FillColor;
+                    borderColor = this.annotations.List.BorderColor;
                 }
                 if (this.container != null)
                 {
@@ -481,7 +481,7 @@ namespace DravoTec.WinForms.Annotation
             {
                 return;
             }
-            bool groupSelected = this.annotations.List.d();
+            bool groupSelected = this.annotations.List.CanEditSingleSelection();
             // Grouping needs more than one object, and the Group button shows as checked when a
             // group is selected.
             this.commands[0x6510].Enabled = multipleSelected;
@@ -490,7 +490,7 @@ namespace DravoTec.WinForms.Annotation
             this.commands[0x651A].Checked = (enable & LevelKind.Level1) == 0;
             if (!multipleSelected)
             {
-                AnnotationObject obj3 = this.annotations.List.q[0];
+                AnnotationObject obj3 = this.annotations.List.Selection[0];
                 int attachedPosition = (int) obj3.AttachedPosition;
                 // Attach positions map one-to-one onto consecutive command ids starting at 0x6517.
                 this.commands[0x6517 + attachedPosition].Checked = true;
