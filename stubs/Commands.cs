@@ -323,8 +323,15 @@ namespace DravoTec.WinForms.Internal
 				CommandEvent(this, e);
 		}
 
-		internal void Draw(DrawItemCmdEventArgs e)
+		/// <summary>Has the owner draw cell subIndex of a command in an item of that size.</summary>
+		internal void Draw(Command command, int subIndex, DrawItemState state, Size size, Graphics graphics)
 		{
+			DrawItemCmdEventArgs e = new DrawItemCmdEventArgs();
+			e.Index = command.ID;
+			e.SubIndex = subIndex;
+			e.Bounds = new Rectangle(Point.Empty, size);
+			e.State = state;
+			e.Graphics = graphics;
 			if (DrawItem != null)
 				DrawItem(this, e);
 		}
@@ -376,13 +383,7 @@ namespace DravoTec.WinForms.Internal
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
-			DrawItemCmdEventArgs args = new DrawItemCmdEventArgs();
-			args.Index = command.ID;
-			args.SubIndex = index;
-			args.Bounds = new Rectangle(Point.Empty, Size);
-			args.State = Selected ? DrawItemState.Selected : DrawItemState.None;
-			args.Graphics = e.Graphics;
-			owner.Draw(args);
+			owner.Draw(command, index, Selected ? DrawItemState.Selected : DrawItemState.None, Size, e.Graphics);
 		}
 	}
 
@@ -401,13 +402,7 @@ namespace DravoTec.WinForms.Internal
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
-			DrawItemCmdEventArgs args = new DrawItemCmdEventArgs();
-			args.Index = command.ID;
-			args.SubIndex = command.SubCommands.SelectedIndex;
-			args.Bounds = new Rectangle(Point.Empty, Size);
-			args.State = DrawItemState.ComboBoxEdit;
-			args.Graphics = e.Graphics;
-			owner.Draw(args);
+			owner.Draw(command, command.SubCommands.SelectedIndex, DrawItemState.ComboBoxEdit, Size, e.Graphics);
 		}
 	}
 }

@@ -131,10 +131,6 @@ namespace DravoTec.WinForms.Internal
 		public int Width = 1;
 		public DashStyle Style = DashStyle.Solid;
 
-		public Line()
-		{
-		}
-
 		public Line(ElementColor element)
 		{
 		}

@@ -142,10 +142,12 @@ public class HostTests
 			Assert.Equal(new[] { a, b }, h.Ann.SelectionList.Cast<AnnotationObject>());
 			h.Move(140, 120);
 			Assert.Equal(Cursors.SizeWE, h.Chart.Cursor);
+			h.Click(120, 120, shift: true);
+			Assert.Equal(new[] { b }, h.Ann.SelectionList.Cast<AnnotationObject>());
 			h.Click(400, 300);
 			Assert.Empty(h.Ann.SelectionList);
 			Assert.Equal(Cursors.Arrow, h.Chart.Cursor);
-			Assert.Equal(3, changed);
+			Assert.Equal(4, changed);
 
 			h.Ann.NewObjectType = typeof(AnnotationCircle);
 			h.Move(400, 300);
@@ -296,6 +298,29 @@ public class HostTests
 			h.Click(400, 300, MouseButtons.Right);
 			h.Chart.Commands.ShownMenu.Items[0].PerformClick();
 			Assert.True(h.Ann.ToolBar.Visible);
+		}
+	}
+
+	[Fact]
+	public void LinkingOwnsEarlierObjectsAndUnlinkingTakesTheBarAway()
+	{
+		using (var h = new Host())
+		{
+			var second = new Annotations { EnableUI = true };
+			var r = new AnnotationRectangle();
+			second.List.Add(r);
+			Assert.Null(r.Container);
+			second.Chart = h.Chart;
+			Assert.Same(h.Chart, r.Container);
+			Assert.Contains(second.ToolBar, h.Chart.Controls.Cast<Control>());
+			h.Click(400, 300, MouseButtons.Right);
+			Assert.Equal(2, h.Chart.Commands.ShownMenu.Items.Count);
+
+			second.Chart = null;
+			Assert.Null(r.Container);
+			Assert.DoesNotContain(second.ToolBar, h.Chart.Controls.Cast<Control>());
+			h.Click(400, 300, MouseButtons.Right);
+			Assert.Single(h.Chart.Commands.ShownMenu.Items);
 		}
 	}
 

@@ -55,6 +55,7 @@ public class PersistenceTests
 				Assert.Equal(new object[] { Color.Green, 3, DashStyle.Dot }, new object[] { o[0].Border.Color, o[0].Border.Width, o[0].Border.Style });
 				Assert.Equal("http://example.org/r", o[0].Link.Url);
 				Assert.Equal(Color.Transparent, o[1].Color);
+				Assert.Null(o[1].LinkValue);
 				Assert.True(o[1].PlotAreaOnly);
 				Assert.Equal(AnchorStyles.Right, o[1].Anchor);
 				var arrow = (AnnotationArrow)o[2];

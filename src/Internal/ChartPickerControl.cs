@@ -65,8 +65,19 @@ namespace DravoTec.WinForms.Internal
         protected override void OnSelectedIndexChanged(System.EventArgs e)
         {
             base.OnSelectedIndexChanged(e);
-            if (filling)
-                return;
+            if (!filling)
+                Pick();
+        }
+
+        // A click on the item already selected changes nothing but picks it all the same.
+        protected override void OnClick(System.EventArgs e)
+        {
+            base.OnClick(e);
+            Pick();
+        }
+
+        void Pick()
+        {
             picked = true;
             if (editorService != null)
                 editorService.CloseDropDown();
