@@ -274,7 +274,7 @@ namespace DravoTec.WinForms.Internal
 				foreach (int sub in command.Subs)
 					item.DropDownItems.Add(CreateItem(sub, true));
 			else if (command.Items > 0)
-				for (int i = 0; i < ItemCount(command); i++)
+				for (int i = 0, count = ItemCount(command); i < count; i++)
 					item.DropDownItems.Add(new CellItem(this, command, i));
 			else
 				item.Click += delegate { Execute(command, -1); };
