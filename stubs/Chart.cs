@@ -95,6 +95,8 @@ namespace DravoTec.WinForms
 		public void AddBar(ToolBar bar, bool visible)
 		{
 			bar.Dock = DockStyle.Top;
+			// Shown or hidden, the bar moves the plot: all of the chart is drawn again.
+			bar.VisibleChanged += delegate { Invalidate(); };
 			Controls.Add(bar);
 		}
 

@@ -82,10 +82,14 @@ public class ListTests
 			h.Button("Rotate Right");
 			Assert.Equal(new Size(90, 140), group.ObjectBounds.Size);
 
+			// A Fill cell given to the group colours its members.
+			h.Cell("Fill", 7);
+			Assert.Equal(Color.Green.ToArgb(), Host.Argb(h.Render(), blue.Left + 20, blue.Top + 20));
+
 			h.Button("Ungroup");
 			Assert.Equal(new[] { red, blue }, h.List.Cast<AnnotationObject>());
 			Assert.Equal(new[] { red, blue }, h.Ann.SelectionList.Cast<AnnotationObject>());
-			Assert.Equal(Color.Red.ToArgb(), Host.Argb(h.Render(), red.Left + 20, red.Top + 20));
+			Assert.Equal(Color.Green.ToArgb(), Host.Argb(h.Render(), red.Left + 20, red.Top + 20));
 		}
 	}
 

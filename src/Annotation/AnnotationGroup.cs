@@ -145,6 +145,16 @@ namespace DravoTec.WinForms.Annotation
 			RecalcBounds();
 		}
 
+		internal override void SetAttribute( StdAttr attr, int index, object oValue )
+		{
+			base.SetAttribute( attr, index, oValue );
+
+			foreach( AnnotationObject annotation in selectedObjects )
+			{
+				annotation.SetAttribute( attr, index, oValue );
+			}
+		}
+
 		internal override void SetOwner( Annotations pann )
 		{
 			base.SetOwner( pann );
