@@ -23,7 +23,6 @@ namespace DravoTec.WinForms
 			Color.Cyan, Color.Blue, Color.Purple, Color.Magenta, Color.Brown, Color.Pink, Color.LightGreen, Color.LightBlue };
 
 		readonly CommandCollection commands = new CommandCollection();
-		bool painting;
 
 		public Chart()
 		{
@@ -143,28 +142,13 @@ namespace DravoTec.WinForms
 			}
 		}
 
-		/// <summary>An extension may refresh the chart while it is painted: that paint is the refresh.</summary>
-		public override void Refresh()
-		{
-			if (!painting)
-				base.Refresh();
-		}
-
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			painting = true;
-			try
-			{
-				base.OnPaint(e);
-				GraphicsEx gx = new GraphicsEx(e.Graphics);
-				Dispatch<IPaintX>(p => p.PaintBefore(gx, ClientRectangle, false, 0, 0));
-				DrawPlot(e.Graphics);
-				Dispatch<IPaintX>(p => p.PaintAfter(gx, ClientRectangle, false, 0, 0));
-			}
-			finally
-			{
-				painting = false;
-			}
+			base.OnPaint(e);
+			GraphicsEx gx = new GraphicsEx(e.Graphics);
+			Dispatch<IPaintX>(p => p.PaintBefore(gx, ClientRectangle, false, 0, 0));
+			DrawPlot(e.Graphics);
+			Dispatch<IPaintX>(p => p.PaintAfter(gx, ClientRectangle, false, 0, 0));
 		}
 
 		void DrawPlot(Graphics g)

@@ -54,8 +54,12 @@ public class CommandTests
 			Assert.Equal(Rectangle.FromLTRB(300, 100, 200, 150), b.ObjectBounds);
 			h.Button("Flip Horizontal");
 			Assert.Equal(Rectangle.FromLTRB(300, 150, 200, 100), b.ObjectBounds);
+			// Sized from code, the flipped arrow grows and keeps its shown left and top edges.
+			b.Width = 120;
+			b.Height = 70;
+			Assert.Equal(new Rectangle(200, 100, 120, 70), new Rectangle(b.Left, b.Top, b.Width, b.Height));
 			h.Button("Rotate Left");
-			Assert.Equal(new Size(50, 100), new Size(b.Width, b.Height));
+			Assert.Equal(new Size(70, 120), new Size(b.Width, b.Height));
 		}
 	}
 

@@ -18,13 +18,14 @@ public class DesignerTests : IDisposable
 {
 	readonly DesignSurface surface;
 	readonly IDesignerHost host;
+	readonly TypeResolver resolver = new TypeResolver();
 
 	public DesignerTests()
 	{
 		// Mono's surface offers no type resolution service (CreateComponentsCore needs one) and no
 		// Name property for plain components; Visual Studio's host gives both, so they are added here.
 		var services = new ServiceContainer();
-		services.AddService(typeof(ITypeResolutionService), new TypeResolver());
+		services.AddService(typeof(ITypeResolutionService), resolver);
 		surface = new DesignSurface(services);
 		surface.BeginLoad(typeof(Form));
 		host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
@@ -56,6 +57,16 @@ public class DesignerTests : IDisposable
 		Assert.Same(chart, ext.Chart);
 		Assert.Contains(chart, Components);
 		Assert.Contains(ext, Components);
+		// No Adornments assembly here: the extension's own is referenced all the same.
+		Assert.Contains(typeof(Annotations).Assembly.GetName().Name, resolver.Referenced);
+
+		// A host with no type resolution service gets the types as they are.
+		using (var plain = new DesignSurface())
+		{
+			plain.BeginLoad(typeof(Form));
+			created = LinkedExtensionDesigner.CreateComponentsCore((IDesignerHost)plain.GetService(typeof(IDesignerHost)), typeof(Annotations));
+			Assert.Same(created[0], ((Annotations)created[1]).Chart);
+		}
 	}
 
 	[Fact]
@@ -141,7 +152,7 @@ public class DesignerTests : IDisposable
 		public void OnComponentChanged() { }
 	}
 
-	/// <summary>Finds types by full name among the loaded assemblies.</summary>
+	/// <summary>Finds types by full name among the loaded assemblies; notes the assemblies referenced.</summary>
 	sealed class TypeResolver : ITypeResolutionService
 	{
 		public Assembly GetAssembly(AssemblyName name) { return Assembly.Load(name); }
@@ -152,7 +163,8 @@ public class DesignerTests : IDisposable
 		{
 			return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name, false, ignoreCase)).FirstOrDefault(t => t != null);
 		}
-		public void ReferenceAssembly(AssemblyName name) { }
+		public readonly System.Collections.Generic.List<string> Referenced = new System.Collections.Generic.List<string>();
+		public void ReferenceAssembly(AssemblyName name) { Referenced.Add(name.Name); }
 		public string GetPathOfAssembly(AssemblyName name) { return null; }
 	}
 

@@ -97,6 +97,13 @@ public class HostTests
 			Assert.True(Host.Dark(b, new Rectangle(362, 200, 60, 30)) > 20);
 			Assert.True(Host.Dark(b, new Rectangle(502, 170, 26, 20)) > 10);
 			Assert.True(Host.Dark(b, new Rectangle(502, 195, 26, 20)) > 10);
+
+			// Painted for a device of half the screen's resolution, a note on the chart's font
+			// has that font again afterwards.
+			var note = h.Add(new AnnotationText("Note"), 100, 300, 60, 30);
+			using (Graphics g = Graphics.FromImage(new Bitmap(10, 10)))
+				((IPaintX)h.Ann).PaintAfter(new GraphicsEx(g), h.Chart.ClientRectangle, false, 48, 48);
+			Assert.Null(note.Font);
 		}
 	}
 
@@ -207,13 +214,14 @@ public class HostTests
 			var r = h.Add(new AnnotationRectangle { Color = Color.Red }, 100, 100, 40, 40);
 			r.Link.Url = "http://example.org/a";
 			h.Ann.EnableUI = false;
-			h.Move(120, 120);
-			Assert.Equal(Cursors.Hand, h.Chart.Cursor);
 			TextWriter console = Console.Out;
 			var output = new StringWriter();
 			Console.SetOut(output);
 			try
 			{
+				// Moving over the link shows the hand; only the click follows it.
+				h.Move(120, 120);
+				Assert.Equal(Cursors.Hand, h.Chart.Cursor);
 				h.Click(300, 300);
 				h.Down(120, 120);
 				h.Up(120, 120);

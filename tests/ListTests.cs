@@ -37,7 +37,12 @@ public class ListTests
 			h.Ann.DefaultFillColor = Color.Blue;
 			h.Button("Rectangle");
 			Assert.Equal(typeof(AnnotationRectangle), h.Ann.NewObjectType);
-			h.Drag(100, 100, 200, 180);
+			h.Move(100, 100);
+			h.Down(100, 100);
+			h.Move(200, 180, MouseButtons.Left);
+			// While it is drawn, the chart paints it framed.
+			Assert.Equal(Color.Black.ToArgb(), Host.Argb(h.Render(), 150, 180));
+			h.Up(200, 180);
 			h.Button("Circle");
 			h.Drag(300, 100, 400, 180);
 
@@ -143,6 +148,14 @@ public class ListTests
 			h.Drag(400, 100, 420, 130);
 			Assert.Equal(new[] { new Point(300, 100), new Point(420, 130), new Point(350, 200) }, polygon.Vertices.Cast<Point>());
 			Assert.Equal(Rectangle.FromLTRB(300, 100, 420, 200), polygon.ObjectBounds);
+			// Flipped in place, about the centre of its bounds.
+			h.Button("Flip Vertical");
+			Assert.Equal(new[] { new Point(420, 100), new Point(300, 130), new Point(370, 200) }, polygon.Vertices.Cast<Point>());
+
+			var empty = new AnnotationPolygon(new Point[0]);
+			h.List.Add(empty);
+			h.Render();
+			Assert.Equal(Rectangle.Empty, empty.ObjectBounds);
 		}
 	}
 

@@ -88,6 +88,18 @@ public class PersistenceTests
 				Assert.True(h.Ann.EnableUI);
 				Assert.True(h.Ann.ToolBar.Visible);
 				Assert.Equal(Color.Yellow.ToArgb(), Host.Argb(h.Render(), 310, 310));
+
+				// Loaded into a bar with no items, the commands are set up again and run once.
+				h.Ann.ToolBar.Items.Clear();
+				using (var stream = new MemoryStream())
+				{
+					h.Chart.Save(stream);
+					stream.Position = 0;
+					h.Chart.Load(stream);
+				}
+				h.Click(25, 40);
+				h.Button("Flip Vertical");
+				Assert.Equal(Rectangle.FromLTRB(40, 20, 10, 60), h.List[0].ObjectBounds);
 			}
 		}
 		finally

@@ -45,6 +45,7 @@ namespace DravoTec.WinForms.Annotation
 
 		private IUIObject m_UIObject = null;
 		private string m_Name;
+		private bool m_Painting;	// DrawObject is drawing the drag frame, inside a paint
 
 		protected abstract void IntPaint( IGraphicsEx gx, bool hitTest, Rectangle r );
 
@@ -88,7 +89,8 @@ namespace DravoTec.WinForms.Annotation
 		{
 			get{ return( DisplayRect.Left ); }
 			// The property setters move or resize by the difference from the current display
-			// rectangle and commit without repainting.
+			// rectangle and commit without repainting; a flipped rectangle keeps its displayed left
+			// or top edge by sizing from its stored one.
 			set{ MoveBy( value - DisplayRect.Left, 0, true, false ); }
 		}
 
@@ -101,13 +103,13 @@ namespace DravoTec.WinForms.Annotation
 		public int Width
 		{
 			get{ return( DisplayRect.Width ); }
-			set{ ResizeBy( value - DisplayRect.Width, 0, true, HitFlag.SizeRight, false ); }
+			set{ ResizeBy( value - DisplayRect.Width, 0, true, CommittedRect.Width < 0 ? HitFlag.SizeLeft : HitFlag.SizeRight, false ); }
 		}
 
 		public int Height
 		{
 			get{ return( DisplayRect.Height ); }
-			set{ ResizeBy( 0, value - DisplayRect.Height, true, HitFlag.SizeDown, false ); }
+			set{ ResizeBy( 0, value - DisplayRect.Height, true, CommittedRect.Height < 0 ? HitFlag.SizeUp : HitFlag.SizeDown, false ); }
 		}
 
 		public object Tag
@@ -891,7 +893,9 @@ namespace DravoTec.WinForms.Annotation
 			// outline of the pending rectangle is drawn as well.
 			if( !ObjectRect.Equals( CommittedRect ) )
 			{
+				m_Painting = true;
 				DrawDragFrame( gx );
+				m_Painting = false;
 			}
 
 			if( restore )
@@ -915,11 +919,13 @@ namespace DravoTec.WinForms.Annotation
 			if( AnnotationHelper.IsEmpty( rectContainer ) )
 				return;
 
-			// On Windows Vista and later the control is refreshed and a plain black frame is
-			// drawn; older systems get an XOR screen frame with one edge per visible side.
+			// On Windows Vista and later a plain black frame is drawn, after a refresh of the
+			// control when this is not already a paint (the refresh paints the frames through
+			// DrawObject); older systems get an XOR screen frame with one edge per visible side.
 			if( Environment.OSVersion.Version.Major >= 6 )
 			{
-				memberControl.Refresh();
+				if( !m_Painting )
+					memberControl.Refresh();
 				gx.DrawRectangle( Pens.Black, rect );
 				return;
 			}

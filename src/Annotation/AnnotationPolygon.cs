@@ -190,7 +190,7 @@ namespace DravoTec.WinForms.Annotation
             base.FlipBounds(toLeft, angle);
             Point point = Point.Empty;
             // A non-negative angle is used as both pivot coordinates; a negative one mirrors about
-            // half the rectangle size, not its centre in chart coordinates.
+            // the rectangle centre, as the base flip does in place.
             if (angle >= 0)
             {
                 point.X = point.Y = angle;
@@ -198,8 +198,8 @@ namespace DravoTec.WinForms.Annotation
             else
             {
                 Rectangle rectangle = this.ObjectRect;
-                point.X = rectangle.Width / 2;
-                point.Y = rectangle.Height / 2;
+                point.X = (rectangle.Left + rectangle.Right) / 2;
+                point.Y = (rectangle.Top + rectangle.Bottom) / 2;
             }
             for (int i = 0; i < this.m_numVertex; i++)
             {
@@ -277,7 +277,12 @@ namespace DravoTec.WinForms.Annotation
 
         private void EstimateBounds()
         {
-            // The bounds start at the first vertex, so at least one vertex must be present.
+            // The bounds start at the first vertex; with none they are empty.
+            if (this.m_numVertex == 0)
+            {
+                this.ObjectRect = Rectangle.Empty;
+                return;
+            }
             int x = this.m_vertices[0].X;
             int num2 = x;
             int y = this.m_vertices[0].Y;

@@ -10,6 +10,7 @@ namespace DravoTec.WinForms.Annotation
 	{
 		internal Font font;
 		internal Font prevFont;
+		internal bool fontScaled;
 
 		internal TextBox editBox;
 		internal string text;
@@ -268,6 +269,7 @@ namespace DravoTec.WinForms.Annotation
 				catch (System.Security.SecurityException)
 				{ }
 
+				editBox.Dispose();
 				editBox = null;
 
 				if (Container != null)
@@ -314,10 +316,11 @@ namespace DravoTec.WinForms.Annotation
 					Font f = new Font(current.FontFamily,
 						current.SizeInPoints * 96.0f / 72.0f * oldSize.Y / newSize.Y,
 						current.Style, GraphicsUnit.Pixel, current.GdiCharSet, current.GdiVerticalFont);
-					// The replaced font is kept so that ResetBounds can bring it back and dispose
-					// of the scaled one.
+					// The replaced font, null for the owner's default, is kept so that ResetBounds
+					// can bring it back and dispose of the scaled one.
 					prevFont = font;
 					font = f;
+					fontScaled = true;
 				}
 			}
 			return b;
@@ -326,13 +329,14 @@ namespace DravoTec.WinForms.Annotation
 		internal override void ResetBounds()
 		{
 			base.ResetBounds();
-			// The current font is disposed and replaced with the one kept in prevFont, and
-			// prevFont is cleared so a second reset does nothing.
-			if (prevFont != null)
+			// The scaled font is disposed and replaced with the one kept in prevFont, and the
+			// flag is cleared so a second reset does nothing.
+			if (fontScaled)
 			{
 				font.Dispose();
 				font = prevFont;
 				prevFont = null;
+				fontScaled = false;
 			}
 		}
 

@@ -543,11 +543,15 @@ namespace DravoTec.WinForms.Annotation
         private void InitCommands()
         {
             ICommandCollection commandCollection = this.commands;
+            // A collection set up again keeps one subscription of each handler.
+            commandCollection.CommandEvent -= new CommandEventHandler(this.OnCommand);
             commandCollection.CommandEvent += new CommandEventHandler(this.OnCommand);
             // Annotation commands take ids 0x6500 to 0x65FF; OnCommand, DispatchCommand and
             // UpdateCommandStates all rely on that range.
             commandCollection.Init(this.annotations.LoadResourceSet("Commands", null), 0x10, 0x6500, 0x6600, 0x65FF, this.container as ILinkHost);
+            commandCollection.DrawItem -= new DrawItemCmdEventHandler(this.OnDrawCommandItem);
             commandCollection.DrawItem += new DrawItemCmdEventHandler(this.OnDrawCommandItem);
+            commandCollection.MeasureItem -= new MeasureItemCmdEventHandler(this.OnMeasureCommandItem);
             commandCollection.MeasureItem += new MeasureItemCmdEventHandler(this.OnMeasureCommandItem);
             commandCollection.Interactive = false;
         }

@@ -72,6 +72,7 @@ namespace DravoTec.WinForms.Annotation
 				}
 				m_chart = null;
 			}
+			base.Dispose(disposing);
 		}
 
     void IPersistable.Serialize(bool isWriting, IPersistBase fileMap)
@@ -276,8 +277,7 @@ namespace DravoTec.WinForms.Annotation
 					return false;
 				return true;
 			}
-			// The hand cursor is set only when a non-empty hyperlink was found and navigation was
-			// requested.
+			// The hand cursor is set only when a non-empty hyperlink was found; it is not followed.
 			if (!this.HitTestNavigateToHyperlink(found, true))
 				return false;
 			SetHandCursor( );
@@ -428,7 +428,7 @@ namespace DravoTec.WinForms.Annotation
 
 		#endregion
 
-		private  bool HitTestNavigateToHyperlink(AnnotationObject hitObject, bool newWindow)
+		private  bool HitTestNavigateToHyperlink(AnnotationObject hitObject, bool hitTestOnly)
 		{
 			Link l = null;
 			if (hitObject != null)
@@ -440,7 +440,10 @@ namespace DravoTec.WinForms.Annotation
 			{
 				// An empty link returns false, so the caller does not treat the click as handled.
 				if (!((ILink)l).IsEmpty)
-					Container.NavigateToHyperlink((ILink)l, newWindow);
+				{
+					if (!hitTestOnly)
+						Container.NavigateToHyperlink((ILink)l, false);
+				}
 				else
 					return false;
 				return true;

@@ -29,7 +29,7 @@ namespace DravoTec.WinForms.Internal
         /// </summary>
         protected override void PreFilterProperties(IDictionary properties)
         {
-            base.PreFilterAttributes(properties);
+            base.PreFilterProperties(properties);
 
             if (FilterStandardProperties)
             {
@@ -223,13 +223,13 @@ namespace DravoTec.WinForms.Internal
             {
                 try
                 {
-                    // Each reference is added in turn, so if loading the Adornments assembly
-                    // fails, the extension's own assembly is not referenced either.
+                    // The chart's and the extension's assemblies are referenced before the
+                    // Adornments assembly is loaded, so a failure there loses neither.
                     tr.ReferenceAssembly(typeof(Chart).Assembly.GetName());
+                    tr.ReferenceAssembly(extensionType.Assembly.GetName());
                     string temp = typeof(Chart).Assembly.GetName().Name;
                     Assembly adornments = Assembly.Load(temp + ".Adornments");
                     tr.ReferenceAssembly(adornments.GetName()); 
-                    tr.ReferenceAssembly(extensionType.Assembly.GetName());
                 }
                 catch
                 {
@@ -237,11 +237,12 @@ namespace DravoTec.WinForms.Internal
                 }
             }
 
-            // Types are resolved through the designer's type service so the instances come from
-            // the project's referenced assemblies.
-            Type chartType = tr.GetType(typeof(Chart).FullName);
+            // Types are resolved through the designer's type service, where there is one, so the
+            // instances come from the project's referenced assemblies.
+            Type chartType = tr != null ? tr.GetType(typeof(Chart).FullName) : typeof(Chart);
             IComponent chart = (IComponent)chartType.GetConstructor(Type.EmptyTypes).Invoke(null);
-            extensionType = tr.GetType(extensionType.FullName);
+            if (tr != null)
+                extensionType = tr.GetType(extensionType.FullName);
             IComponent extension = (IComponent)extensionType.GetConstructor(Type.EmptyTypes).Invoke(null);
 
             try
