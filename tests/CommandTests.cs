@@ -6,7 +6,7 @@ using DravoTec.WinForms.Annotation;
 using DravoTec.WinForms.Internal;
 using Xunit;
 
-// Issue 5: the toolbar, the context menu, command states and command events.
+// The toolbar, the context menu, command states and command events.
 public class CommandTests
 {
 	static ToolStripItem Item(ToolStrip menu, string text)

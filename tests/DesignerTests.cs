@@ -10,7 +10,7 @@ using DravoTec.WinForms.Annotation;
 using DravoTec.WinForms.Internal;
 using Xunit;
 
-// Issue 7: the designer helpers.
+// The designer helpers.
 /// <summary>
 /// LinkedExtensionDesigner, DropDownEditor and ChartPickerControl on a design surface holding a Form.
 /// </summary>

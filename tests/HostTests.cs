@@ -8,7 +8,7 @@ using DravoTec.WinForms.Annotation;
 using DravoTec.WinForms.Internal;
 using Xunit;
 
-// Issue 4: the chart host stand-in drawing, handing on input to, and placing the annotations.
+// The chart host stand-in drawing, handing on input to, and placing the annotations.
 public class HostTests
 {
 	[Fact]

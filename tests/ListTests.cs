@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using DravoTec.WinForms.Annotation;
 using Xunit;
 
-// Issue 3: the list, the rectangle and circle, groups, hit testing and dragging, events.
+// The list, the rectangle and circle, groups, hit testing and dragging, events.
 public class ListTests
 {
 	[Fact]

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using DravoTec.WinForms.Annotation;
 using Xunit;
 
-// Issue 6: saving and loading through the chart, and the clipboard.
+// Saving and loading through the chart, and the clipboard.
 public class PersistenceTests
 {
 	[Fact]
