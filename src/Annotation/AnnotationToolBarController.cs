@@ -43,7 +43,7 @@ namespace DravoTec.WinForms.Annotation
             }
             // Besides answering, this keeps the Paste command's enabled state in step with the
             // clipboard.
-            this.commands[0x650D].Enabled = present;
+            this.commands[(int) AnnCommandID.Paste].Enabled = present;
             return present;
         }
 
@@ -95,9 +95,9 @@ namespace DravoTec.WinForms.Annotation
                 case AnnCommandID.BorderColor:
                     if (e.nNotify == CommandEventNotify.Execute)
                     {
-                        // The second argument is true only for 0x6509, which separates the fill
+                        // The second argument is true only for FillColor, which separates the fill
                         // colour from the border colour.
-                        this.annotations.List.SetPaletteColor(e.nID2, e.nID == 0x6509);
+                        this.annotations.List.SetPaletteColor(e.nID2, e.nID == (int) AnnCommandID.FillColor);
                     }
                     return;
 
@@ -181,7 +181,7 @@ namespace DravoTec.WinForms.Annotation
                         // When Lock is checked, Level1 is cleared and only Level2 kept;
                         // UpdateCommandStates reads a missing Level1 as locked. Otherwise both
                         // levels are set again.
-                        LevelKind enable = this.commands[0x651A].Checked ? LevelKind.Level2 : (LevelKind.Level1 | LevelKind.Level2);
+                        LevelKind enable = this.commands[(int) AnnCommandID.Lock].Checked ? LevelKind.Level2 : (LevelKind.Level1 | LevelKind.Level2);
                         this.annotations.List.Selection.SetAttribute(StdAttr.Enable, 0, enable);
                         this.UpdateCommandStates();
                         return;
@@ -393,7 +393,7 @@ namespace DravoTec.WinForms.Annotation
             AnnotationCommandEventArgs args = new AnnotationCommandEventArgs(nID);
             // Ids below 0x6500 are outside the annotation range; they go to the user handler and
             // get no built-in handling.
-            if (e.nID < 0x6500)
+            if (e.nID < (int) AnnCommandID.FirstCommand)
             {
                 this.annotations.OnUserCommand(args);
                 return false;
@@ -405,11 +405,11 @@ namespace DravoTec.WinForms.Annotation
 
         internal void UpdateCommandStates()
         {
-            // objectTypes[0] is null, so a null current type checks the first button, 0x6500.
+            // objectTypes[0] is null, so a null current type checks the first button, Selector.
             int typeIndex = ((IList) this.objectTypes).IndexOf(this.annotations.List.AnnotationType);
             if (typeIndex >= 0)
             {
-                this.commands[0x6500 + typeIndex].Checked = true;
+                this.commands[(int) AnnCommandID.Selector + typeIndex].Checked = true;
             }
             // Both levels start set and are ANDed over every selected object, so one object
             // lacking a level clears it for the whole selection.
@@ -428,20 +428,20 @@ namespace DravoTec.WinForms.Annotation
                     }
                 }
             }
-            for (int i = 0x650E; i <= 0x6519; i++)
+            for (int i = (int) AnnCommandID.BringToFront; i <= (int) AnnCommandID.AttachElastic; i++)
             {
                 this.commands[i].Enabled = hasSelection;
             }
-            for (int i = 0x651B; i <= 0x6520; i++)
+            for (int i = (int) AnnCommandID.Delete; i <= (int) AnnCommandID.LoadPicture; i++)
             {
                 this.commands[i].Enabled = hasSelection;
             }
-            this.commands[0x651B].Enabled = hasSelection;
-            this.commands[0x650B].Enabled = hasSelection;
-            this.commands[0x650C].Enabled = hasSelection;
+            this.commands[(int) AnnCommandID.Delete].Enabled = hasSelection;
+            this.commands[(int) AnnCommandID.Cut].Enabled = hasSelection;
+            this.commands[(int) AnnCommandID.Copy].Enabled = hasSelection;
             bool colorsEnabled = (enable & LevelKind.Level2) != 0;
-            this.commands[0x6509].Enabled = colorsEnabled;
-            this.commands[0x650A].Enabled = colorsEnabled;
+            this.commands[(int) AnnCommandID.FillColor].Enabled = colorsEnabled;
+            this.commands[(int) AnnCommandID.BorderColor].Enabled = colorsEnabled;
             bool multipleSelected = this.annotations.List.HasMultipleSelected();
             // Palettes show a colour only for a single selected object, or for the defaults used
             // by new objects when nothing is selected.
@@ -468,12 +468,12 @@ namespace DravoTec.WinForms.Annotation
                     int index = Array.IndexOf(paletteColors, fillColor);
                     if (index >= 0)
                     {
-                        this.commands[0x6509].SubCommands.SelectedIndex = index;
+                        this.commands[(int) AnnCommandID.FillColor].SubCommands.SelectedIndex = index;
                     }
                     index = Array.IndexOf(paletteColors, borderColor);
                     if (index >= 0)
                     {
-                        this.commands[0x650A].SubCommands.SelectedIndex = index;
+                        this.commands[(int) AnnCommandID.BorderColor].SubCommands.SelectedIndex = index;
                     }
                 }
             }
@@ -484,22 +484,22 @@ namespace DravoTec.WinForms.Annotation
             bool groupSelected = this.annotations.List.CanEditSingleSelection();
             // Grouping needs more than one object, and the Group button shows as checked when a
             // group is selected.
-            this.commands[0x6510].Enabled = multipleSelected;
-            this.commands[0x6511].Enabled = groupSelected;
-            this.commands[0x6510].Checked = groupSelected;
-            this.commands[0x651A].Checked = (enable & LevelKind.Level1) == 0;
+            this.commands[(int) AnnCommandID.Group].Enabled = multipleSelected;
+            this.commands[(int) AnnCommandID.Ungroup].Enabled = groupSelected;
+            this.commands[(int) AnnCommandID.Group].Checked = groupSelected;
+            this.commands[(int) AnnCommandID.Lock].Checked = (enable & LevelKind.Level1) == 0;
             if (!multipleSelected)
             {
                 AnnotationObject obj3 = this.annotations.List.Selection[0];
                 int attachedPosition = (int) obj3.AttachedPosition;
-                // Attach positions map one-to-one onto consecutive command ids starting at 0x6517.
-                this.commands[0x6517 + attachedPosition].Checked = true;
+                // Attach positions map one-to-one onto consecutive command ids starting at Detach.
+                this.commands[(int) AnnCommandID.Detach + attachedPosition].Checked = true;
                 // Width is 1-based and the list index 0-based, the reverse of the BorderWidth
                 // command.
-                this.commands[0x651D].SubCommands.SelectedIndex = obj3.Border.Width - 1;
-                this.commands[0x651E].SubCommands.SelectedIndex = (int) obj3.Border.Style;
-                this.commands[0x651F].Enabled = obj3 is AnnotationText;
-                this.commands[0x6520].Enabled = obj3 is AnnotationPicture;
+                this.commands[(int) AnnCommandID.BorderWidth].SubCommands.SelectedIndex = obj3.Border.Width - 1;
+                this.commands[(int) AnnCommandID.BorderStyle].SubCommands.SelectedIndex = (int) obj3.Border.Style;
+                this.commands[(int) AnnCommandID.ChangeFont].Enabled = obj3 is AnnotationText;
+                this.commands[(int) AnnCommandID.LoadPicture].Enabled = obj3 is AnnotationPicture;
             }
             ((ICommandCollection) this.commands).OnCommandChange(null, -1, -1, -1, -1);
         }
@@ -548,7 +548,7 @@ namespace DravoTec.WinForms.Annotation
             commandCollection.CommandEvent += new CommandEventHandler(this.OnCommand);
             // Annotation commands take ids 0x6500 to 0x65FF; OnCommand, DispatchCommand and
             // UpdateCommandStates all rely on that range.
-            commandCollection.Init(this.annotations.LoadResourceSet("Commands", null), 0x10, 0x6500, 0x6600, 0x65FF, this.container as ILinkHost);
+            commandCollection.Init(this.annotations.LoadResourceSet("Commands", null), 0x10, (int) AnnCommandID.FirstCommand, (int) AnnCommandID.LastCommand, (int) AnnCommandID.Reserved, this.container as ILinkHost);
             commandCollection.DrawItem -= new DrawItemCmdEventHandler(this.OnDrawCommandItem);
             commandCollection.DrawItem += new DrawItemCmdEventHandler(this.OnDrawCommandItem);
             commandCollection.MeasureItem -= new MeasureItemCmdEventHandler(this.OnMeasureCommandItem);
@@ -591,8 +591,12 @@ namespace DravoTec.WinForms.Annotation
         {
             // Each -1 is a separator between button groups.
             int[] items = new int[] { 
-                0x6500, 0x6501, 0x6502, 0x6503, 0x6504, 0x6505, 0x6506, 0x6507, 0x6508, -1, 0x6509, 0x650A, -1, 0x650C, 0x650D, -1, 0x650E, 0x650F, -1, 0x6510, 
-                0x6511, -1, 0x6512, 0x6513, 0x6514, 0x6515
+                (int) AnnCommandID.Selector, (int) AnnCommandID.NewRectangle, (int) AnnCommandID.NewCircle, (int) AnnCommandID.NewArrow,
+                (int) AnnCommandID.NewArc, (int) AnnCommandID.NewPicture, (int) AnnCommandID.NewText, (int) AnnCommandID.NewBalloon,
+                (int) AnnCommandID.NewPolygon, -1, (int) AnnCommandID.FillColor, (int) AnnCommandID.BorderColor, -1,
+                (int) AnnCommandID.Copy, (int) AnnCommandID.Paste, -1, (int) AnnCommandID.BringToFront, (int) AnnCommandID.SendToBack, -1,
+                (int) AnnCommandID.Group, (int) AnnCommandID.Ungroup, -1, (int) AnnCommandID.FlipVertical, (int) AnnCommandID.FlipHorizontal,
+                (int) AnnCommandID.RotateRight, (int) AnnCommandID.RotateLeft
              };
             ((IToolBar) this.toolBar).Init(items);
         }
