@@ -109,7 +109,7 @@ namespace DravoTec.WinForms.Annotation
 		CursorSizeNS      = 3,
 		CursorSizeNWSE    = 4,
 		CursorSizeNESW    = 5,
-		Destroyn          = 6,		// Cross cursor
+		CursorCross       = 6,
 		Inside            = Select,		// A pixel of the shape was hit
 		Right             = SizeRight,
 		Bottom            = SizeDown,
@@ -117,9 +117,6 @@ namespace DravoTec.WinForms.Annotation
 		SizeVert          = SizeUp | SizeDown,
 		HitEndpoint1      = SizeLeft | SizeUp,		// start of a line
 		HitEndpoint2      = SizeRight | SizeDown,		// end of a line
-		Polygon           = Size,		// with MoveCtrl and MoveShift: a vertex moves by (dx, dy)
-		MoveCtrl          = SizeRight,
-		MoveShift         = SizeDown,
 	}
 
 	public enum ObjType

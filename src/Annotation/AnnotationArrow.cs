@@ -80,11 +80,11 @@ namespace DravoTec.WinForms.Annotation
         {
             if(this.startCap != null)
             {
-                this.BorderPen.CustomStartCap = (CustomLineCap) this.startCap.arrowCap;
+                this.BorderPen.CustomStartCap = this.startCap.arrowCap;
             }
             if(this.endCap != null)
             {
-                this.BorderPen.CustomEndCap = (CustomLineCap) this.endCap.arrowCap;
+                this.BorderPen.CustomEndCap = this.endCap.arrowCap;
             }
             // The line runs from the top-left corner to the bottom-right corner of r. A rectangle
             // with a negative width or height therefore gives the line its direction.
@@ -124,19 +124,19 @@ namespace DravoTec.WinForms.Annotation
                 (this.EnableFlags & LevelKind.Level1) == LevelKind.Level1) 
             {
                 r1 = this.ObjectRect;
-                r.Y = r1.Top - 3;
-                r.X = r1.Left - 3;
-                r.Width = 6;
-                r.Height = 6;
+                r.Y = r1.Top - HandleSize;
+                r.X = r1.Left - HandleSize;
+                r.Width = 2 * HandleSize;
+                r.Height = 2 * HandleSize;
                 // The start point is tested first, so it wins when both boxes overlap.
                 if(r.Contains(p))
                 {			
                     return HitFlag.HitEndpoint1;
                 }
-                r.Y = r1.Bottom - 3;
-                r.X = r1.Right - 3;
-                r.Width = 6;
-                r.Height = 6;
+                r.Y = r1.Bottom - HandleSize;
+                r.X = r1.Right - HandleSize;
+                r.Width = 2 * HandleSize;
+                r.Height = 2 * HandleSize;
                 if(r.Contains(p))
                 {			
                     return HitFlag.HitEndpoint2;
@@ -153,15 +153,15 @@ namespace DravoTec.WinForms.Annotation
         {
             Rectangle r = Rectangle.Empty;
             Rectangle r1 = this.ObjectRect;
-            r.Y = r1.Top - 3;
-            r.X = r1.Left - 3;
-            r.Width = 6;
-            r.Height = 6;
+            r.Y = r1.Top - HandleSize;
+            r.X = r1.Left - HandleSize;
+            r.Width = 2 * HandleSize;
+            r.Height = 2 * HandleSize;
             g.FillRectangle(Brushes.Black, r);
-            r.Y = r1.Bottom - 3;
-            r.X = r1.Right - 3;
-            r.Width = 6;
-            r.Height = 6;
+            r.Y = r1.Bottom - HandleSize;
+            r.X = r1.Right - HandleSize;
+            r.Width = 2 * HandleSize;
+            r.Height = 2 * HandleSize;
             g.FillRectangle(Brushes.Black, r);
         }
 

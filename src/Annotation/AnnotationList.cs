@@ -145,8 +145,8 @@ namespace DravoTec.WinForms.Annotation {
 
 				bool rectChanged = plotAreaOnly ? plotAreaChanged : clipRectChanged;
 
-				// Attach mode 0 is the only mode to which anchoring and the area offset apply.
-				if ((int)ann.AttachModeValue == 0) {
+				// Unattached objects are the only ones to which anchoring and the area offset apply.
+				if (ann.AttachModeValue == AttachMode.None) {
 					AnchorStyles anchor = ann.Anchor;
 					if (rectChanged) {
 						if (anchor == AnchorStyles.None) {
@@ -208,7 +208,7 @@ namespace DravoTec.WinForms.Annotation {
 				if (resized)
 					ann.ResetBounds();
 
-				if ((int)ann.AttachModeValue == 0)
+				if (ann.AttachModeValue == AttachMode.None)
 					ann.MoveBy(-areaToDraw.X, -areaToDraw.Y);
 			}
 
@@ -568,7 +568,7 @@ namespace DravoTec.WinForms.Annotation {
 
 			if (isMouseDown) {
 				// The low four bits of HitState index the cursor array.
-				window.Cursor = cursorArray[(int)HitState & 15];
+				window.Cursor = cursorArray[(int)(HitState & HitFlag.Cursor)];
 				// A multi-select move does nothing until the mouse is released.
 				if ((HitState & (HitFlag.Multi | HitFlag.Move)) == (HitFlag.Multi | HitFlag.Move))
 					return true;
@@ -605,7 +605,7 @@ namespace DravoTec.WinForms.Annotation {
 			AnnotationObject annLast;
 			HitObject = annLast = HitTest (p, ref HitState);
 			if (annLast != null) {
-				window.Cursor = cursorArray[(int)HitState & 15];
+				window.Cursor = cursorArray[(int)(HitState & HitFlag.Cursor)];
 				return true;
 			}
 			window.Cursor = Cursors.Arrow;

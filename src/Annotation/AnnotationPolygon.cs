@@ -51,7 +51,7 @@ namespace DravoTec.WinForms.Annotation
                                 {
                                     this.m_currIdx = idx;
                                     this.m_currVertexPos = this.m_vertices[idx];
-                                    return (HitFlag.Polygon | HitFlag.Destroyn | HitFlag.MoveCtrl | HitFlag.MoveShift);
+                                    return (HitFlag.Size | HitFlag.SizeRight | HitFlag.SizeDown | HitFlag.CursorCross);
                                 }
                                 idx++;
                             }
@@ -316,7 +316,7 @@ namespace DravoTec.WinForms.Annotation
                         this.m_vertices[num2].Y = (this.m_vertices[num2].Y * comp.Y) / actual.Y;
                     }
                 }
-                else if (this.AttachModeValue != default(AttachMode))
+                else if (this.AttachModeValue != AttachMode.None)
                 {
                     for (int i = 0; i < this.m_numVertex; i++)
                     {

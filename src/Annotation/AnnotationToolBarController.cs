@@ -259,8 +259,8 @@ namespace DravoTec.WinForms.Annotation
                             picture.Refresh();
                             Stream stream = dialog2.OpenFile();
                             picture.LoadFromStream(stream);
-                            // With Mode 0 the object is resized to fit the loaded image.
-                            if (picture.Mode == 0)
+                            // In Original mode the object is resized to fit the loaded image.
+                            if (picture.Mode == AnnImageMode.Original)
                             {
                                 picture.SizeToFit();
                             }

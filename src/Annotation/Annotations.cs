@@ -320,7 +320,7 @@ namespace DravoTec.WinForms.Annotation
 			if (found != null )
 			{
 				list.HitObject = found;
-				list.HitState = (HitFlag)2662;
+				list.HitState = HitFlag.Select | HitFlag.SizeRight | HitFlag.SizeDown | HitFlag.CursorCross;
 				list.HitState |= list.HitObject.HitTestExtra(X, Y);
 			}
 			else
@@ -409,7 +409,7 @@ namespace DravoTec.WinForms.Annotation
 			// through the normal mouse-up path.
 			if ((list.HitState & HitFlag.Capture) == HitFlag.Capture)
 			{
-				list.HitState &= (HitFlag)(-32769);
+				list.HitState &= ~HitFlag.Capture;
 				this.TryCreateObjectAt(X, Y, shiftState);
 				return true;
 			}
