@@ -113,15 +113,15 @@ namespace DravoTec.WinForms.Annotation
  
 
         /// <summary>
-        /// Endpoints can only be grabbed while the arrow is visible, selected and enabled at
-        /// Level1. Each endpoint has a 6 by 6 box centred on it.
+        /// Endpoints can only be grabbed while the arrow is visible, selected and enabled for
+        /// Move. Each endpoint has a 6 by 6 box centred on it.
         /// </summary>
         internal override HitFlag HitTest(Point p)
         {
             Rectangle r = Rectangle.Empty;
             Rectangle r1;
             if(this.VisibleFlag && this.Selected &&
-                (this.EnableFlags & LevelKind.Level1) == LevelKind.Level1) 
+                (this.EnableFlags & LevelKind.Move) == LevelKind.Move) 
             {
                 r1 = this.ObjectRect;
                 r.Y = r1.Top - HandleSize;

@@ -61,10 +61,10 @@ namespace DravoTec.WinForms.Annotation
 				{
 					HitFlag retval = HitFlag.Inside;
 
-					if( ( EnableFlags & LevelKind.Level1 ) == LevelKind.Level1 )
+					if( ( EnableFlags & LevelKind.Move ) == LevelKind.Move )
 						retval |= HitFlag.Move | HitFlag.CursorSizeAll;
 
-					if( ( EnableFlags & LevelKind.Level2 ) == LevelKind.Level2 )
+					if( ( EnableFlags & LevelKind.Modify ) == LevelKind.Modify )
 						retval |= HitFlag.Modify;
 
 					return( retval );

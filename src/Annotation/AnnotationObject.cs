@@ -53,7 +53,7 @@ namespace DravoTec.WinForms.Annotation
 		{
 			Selected = false;
 			AttachInfo = null;
-			EnableFlags = LevelKind.Level1 | LevelKind.Level2;
+			EnableFlags = LevelKind.Move | LevelKind.Modify;
 			BackColor = Color.Transparent;
 			BorderLine = new Line( ElementColor.Line );
 			BorderLine.Color = Color.Black;
@@ -120,14 +120,14 @@ namespace DravoTec.WinForms.Annotation
 
 		public bool AllowMove
 		{
-			get { return ( ( EnableFlags & LevelKind.Level1 ) == LevelKind.Level1 ); }
-			set { EnableFlags = AnnotationHelper.Update( EnableFlags, LevelKind.Level1, value ); }
+			get { return ( ( EnableFlags & LevelKind.Move ) == LevelKind.Move ); }
+			set { EnableFlags = AnnotationHelper.Update( EnableFlags, LevelKind.Move, value ); }
 		}
 
 		public bool AllowModify
 		{
-			get { return ( ( EnableFlags & LevelKind.Level2 ) == LevelKind.Level2 ); }
-			set { EnableFlags = AnnotationHelper.Update( EnableFlags, LevelKind.Level2, value ); }
+			get { return ( ( EnableFlags & LevelKind.Modify ) == LevelKind.Modify ); }
+			set { EnableFlags = AnnotationHelper.Update( EnableFlags, LevelKind.Modify, value ); }
 		}
 
 		public virtual System.Drawing.Drawing2D.HatchStyle Pattern
@@ -736,12 +736,12 @@ namespace DravoTec.WinForms.Annotation
 
 				retval = HitFlag.Inside;
 
-				if( ( EnableFlags & LevelKind.Level1 ) == LevelKind.Level1 )
+				if( ( EnableFlags & LevelKind.Move ) == LevelKind.Move )
 				{ 
 					retval |= HitFlag.Move | HitFlag.CursorSizeAll;
 				}
 
-				if( ( EnableFlags & LevelKind.Level2 ) == LevelKind.Level2 )
+				if( ( EnableFlags & LevelKind.Modify ) == LevelKind.Modify )
 				{
 					retval |= HitFlag.Modify;
 				}
@@ -757,7 +757,7 @@ namespace DravoTec.WinForms.Annotation
 				return( HitFlag.NoHit );
 			}
 
-			if( ( EnableFlags & LevelKind.Level1 ) != LevelKind.Level1 )
+			if( ( EnableFlags & LevelKind.Move ) != LevelKind.Move )
 			{
 				return( HitFlag.NoHit );
 			}
@@ -1241,7 +1241,7 @@ namespace DravoTec.WinForms.Annotation
 			pers.Serialize( "BackColor", ref BackColor );
 
 			BorderLine = (Line) pers.Serialize( "Border", BorderLine );
-			EnableFlags = (LevelKind) pers.Serialize( "Enable", EnableFlags, LevelKind.Level1 | LevelKind.Level2 );
+			EnableFlags = (LevelKind) pers.Serialize( "Enable", EnableFlags, LevelKind.Move | LevelKind.Modify );
 			LinkValue = (Link) pers.Serialize( "Link", LinkValue );
 			pers.Serialize( "Visible", ref VisibleFlag, true );
 			pers.Serialize( "PaintBefore", ref PaintBeforeFlag, false );

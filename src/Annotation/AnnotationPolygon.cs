@@ -41,7 +41,7 @@ namespace DravoTec.WinForms.Annotation
                 {
                     if (!this.m_polyIsFinal)
                     {
-                        if ((this.EnableFlags & LevelKind.Level1) == LevelKind.Level1)
+                        if ((this.EnableFlags & LevelKind.Move) == LevelKind.Move)
                         {
                             idx = 0;
                             while (idx < this.m_numVertex)

@@ -200,8 +200,8 @@ namespace DravoTec.WinForms.Annotation
 				return hitTest;
 
 			// Clicks inside the text area are handled here only when the note is not being edited
-			// and Level2 is enabled.
-			if (editBox == null && (EnableFlags & LevelKind.Level2) == LevelKind.Level2)
+			// and Modify is enabled.
+			if (editBox == null && (EnableFlags & LevelKind.Modify) == LevelKind.Modify)
 			{
 				tempBounds = TextRect;
 				if (tempBounds.Contains(pp))
@@ -215,9 +215,9 @@ namespace DravoTec.WinForms.Annotation
 				return HitFlag.NoHit;
 
 			hitTest = HitFlag.Select;
-			if ((EnableFlags & LevelKind.Level1) == LevelKind.Level1)
+			if ((EnableFlags & LevelKind.Move) == LevelKind.Move)
 				hitTest |= HitFlag.SizeHoriz | HitFlag.SizeVert;
-			if ((EnableFlags & LevelKind.Level2) == LevelKind.Level2)
+			if ((EnableFlags & LevelKind.Modify) == LevelKind.Modify)
 				hitTest |= HitFlag.Modify;
 
 			return hitTest;

@@ -178,10 +178,10 @@ namespace DravoTec.WinForms.Annotation
 
                 case AnnCommandID.Lock:
                     {
-                        // When Lock is checked, Level1 is cleared and only Level2 kept;
-                        // UpdateCommandStates reads a missing Level1 as locked. Otherwise both
+                        // When Lock is checked, Move is cleared and only Modify kept;
+                        // UpdateCommandStates reads a missing Move as locked. Otherwise both
                         // levels are set again.
-                        LevelKind enable = this.commands[(int) AnnCommandID.Lock].Checked ? LevelKind.Level2 : (LevelKind.Level1 | LevelKind.Level2);
+                        LevelKind enable = this.commands[(int) AnnCommandID.Lock].Checked ? LevelKind.Modify : (LevelKind.Move | LevelKind.Modify);
                         this.annotations.List.Selection.SetAttribute(StdAttr.Enable, 0, enable);
                         this.UpdateCommandStates();
                         return;
@@ -413,7 +413,7 @@ namespace DravoTec.WinForms.Annotation
             }
             // Both levels start set and are ANDed over every selected object, so one object
             // lacking a level clears it for the whole selection.
-            LevelKind enable = LevelKind.Level1 | LevelKind.Level2;
+            LevelKind enable = LevelKind.Move | LevelKind.Modify;
             bool hasSelection = this.annotations.List.HasSelection();
             if (hasSelection)
             {
@@ -421,8 +421,8 @@ namespace DravoTec.WinForms.Annotation
                 {
                     LevelKind objectEnable = (LevelKind) obj.GetAttribute(StdAttr.Enable, 0);
                     enable &= objectEnable;
-                    // A selected object without Level2 disables all selection-dependent commands.
-                    if ((objectEnable & LevelKind.Level2) == 0)
+                    // A selected object without Modify disables all selection-dependent commands.
+                    if ((objectEnable & LevelKind.Modify) == 0)
                     {
                         hasSelection = false;
                     }
@@ -439,7 +439,7 @@ namespace DravoTec.WinForms.Annotation
             this.commands[(int) AnnCommandID.Delete].Enabled = hasSelection;
             this.commands[(int) AnnCommandID.Cut].Enabled = hasSelection;
             this.commands[(int) AnnCommandID.Copy].Enabled = hasSelection;
-            bool colorsEnabled = (enable & LevelKind.Level2) != 0;
+            bool colorsEnabled = (enable & LevelKind.Modify) != 0;
             this.commands[(int) AnnCommandID.FillColor].Enabled = colorsEnabled;
             this.commands[(int) AnnCommandID.BorderColor].Enabled = colorsEnabled;
             bool multipleSelected = this.annotations.List.HasMultipleSelected();
@@ -487,7 +487,7 @@ namespace DravoTec.WinForms.Annotation
             this.commands[(int) AnnCommandID.Group].Enabled = multipleSelected;
             this.commands[(int) AnnCommandID.Ungroup].Enabled = groupSelected;
             this.commands[(int) AnnCommandID.Group].Checked = groupSelected;
-            this.commands[(int) AnnCommandID.Lock].Checked = (enable & LevelKind.Level1) == 0;
+            this.commands[(int) AnnCommandID.Lock].Checked = (enable & LevelKind.Move) == 0;
             if (!multipleSelected)
             {
                 AnnotationObject obj3 = this.annotations.List.Selection[0];

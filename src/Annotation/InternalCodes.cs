@@ -45,7 +45,7 @@ namespace DravoTec.WinForms.Annotation
 	}
 
 	/// <summary>
-	/// Stage, phase, flag and level members likewise equal their indexes, with zero as the first
+	/// Stage, phase and flag members likewise equal their indexes, with zero as the first
 	/// member of each.
 	/// </summary>
 	internal enum ProcessStage
@@ -87,10 +87,13 @@ namespace DravoTec.WinForms.Annotation
 		Flag2 = 2,
 	}
 
+	/// <summary>
+	/// What the user may do with an annotation; the members are bits that can be OR'ed together.
+	/// </summary>
 	internal enum LevelKind
 	{
-		Level0 = 0,
-		Level1 = 1,
-		Level2 = 2,
+		None   = 0,
+		Move   = 1,
+		Modify = 2,
 	}
 }
