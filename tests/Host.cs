@@ -54,8 +54,8 @@ sealed class Host : IDisposable
 		Move(x, y);
 		if (shift)
 		{
-			Ann.TrySelectAt(x, y, Keys.Shift);
-			Ann.TryCreateObjectAt(x, y, Keys.Shift);
+			Ann.HandleLeftButtonDown(x, y, Keys.Shift);
+			Ann.HandleLeftButtonUp(x, y, Keys.Shift);
 			return;
 		}
 		Down(x, y, button);

@@ -77,7 +77,7 @@ namespace DravoTec.WinForms.Annotation
 
     void IPersistable.Serialize(bool isWriting, IPersistBase fileMap)
     {
-      int saveVersion=0, tempVersion= fileMap.FileVersion;
+      int saveVersion=0, callerVersion= fileMap.FileVersion;
       // The save-version field is written or read only when bit 2 of the flags is clear; otherwise
       // saveVersion stays 0 and the list is serialized under file version 0.
       if (((int)fileMap.Flags & 2) == 0)
@@ -96,7 +96,7 @@ namespace DravoTec.WinForms.Annotation
       m_toolBar.SerializeLayout(isWriting, fileMap);
       // The caller's file version is put back before returning, so the fields serialized after
       // this extension are unaffected by the version used here.
-      fileMap.FileVersion = tempVersion;
+      fileMap.FileVersion = callerVersion;
       // A list read from the file has no owner yet, so it is pointed back at this extension after
       // loading.
       if ( !isWriting )
@@ -227,21 +227,21 @@ namespace DravoTec.WinForms.Annotation
 			OnMouseDown(e);
 			Keys shiftState = Control.ModifierKeys;
 			bool result=false;
-			// A double click goes to DragMode or HasSelection; a single click goes to TrySelectAt
-			// or TryCompleteMove.
+			// A double click goes to HandleLeftDoubleClick or HandleRightDoubleClick; a single click
+			// goes to HandleLeftButtonDown or HandleRightButtonDown.
 			if (e.Clicks > 1)
 			{
 				if (e.Button == MouseButtons.Left)
-					result = this.DragMode(e.X, e.Y, shiftState);
+					result = this.HandleLeftDoubleClick(e.X, e.Y, shiftState);
 				else if (e.Button == MouseButtons.Right)
-					result = this.HasSelection(e.X, e.Y, shiftState);
+					result = this.HandleRightDoubleClick(e.X, e.Y, shiftState);
 			}
 			else if (e.Button == MouseButtons.Left)
 			{
-				result = this.TrySelectAt(e.X, e.Y, shiftState);
+				result = this.HandleLeftButtonDown(e.X, e.Y, shiftState);
 			}
 			else if (e.Button == MouseButtons.Right)
-				result = this.TryCompleteMove(e.X, e.Y, shiftState);
+				result = this.HandleRightButtonDown(e.X, e.Y, shiftState);
 			return result;
 		}
 		bool IMouseX.MouseUp(MouseEventArgs e)
@@ -253,11 +253,11 @@ namespace DravoTec.WinForms.Annotation
 			OnMouseUp(e);
 			if (e.Button == MouseButtons.Left)
 			{
-				result = this.TryCreateObjectAt(e.X, e.Y, shiftState);
+				result = this.HandleLeftButtonUp(e.X, e.Y, shiftState);
 			}
 			else if (e.Button == MouseButtons.Right)
 			{
-				result = this.TryStartDrag(e.X, e.Y, shiftState);
+				result = this.HandleRightButtonUp(e.X, e.Y, shiftState);
 			}
 			return result;
 		}
@@ -299,7 +299,7 @@ namespace DravoTec.WinForms.Annotation
 		/// <summary>
 		/// Handles a single left click: continues a captured drag, starts creating a new object or begins dragging the selection.
 		/// </summary>
-		internal bool TrySelectAt(int X, int Y, Keys shiftState)
+		internal bool HandleLeftButtonDown(int X, int Y, Keys shiftState)
 		{
             Point point = new Point( X, Y );
 			AnnotationObject found = null;
@@ -353,7 +353,7 @@ namespace DravoTec.WinForms.Annotation
 		/// <summary>
 		/// Handles the left button release: finishes a pending creation or move.
 		/// </summary>
-        internal bool TryCreateObjectAt(int X, int Y, Keys shiftState )
+        internal bool HandleLeftButtonUp(int X, int Y, Keys shiftState )
         {
             Point point = new Point( X, Y );
             // Nothing is reported unless HandleMouseUp completed an operation.
@@ -372,7 +372,7 @@ namespace DravoTec.WinForms.Annotation
         /// <summary>
 		/// Handles the right button release: shows the context menu for the modified object.
 		/// </summary>
-		internal bool TryStartDrag(int X, int Y, Keys shiftState)
+		internal bool HandleRightButtonUp(int X, int Y, Keys shiftState)
 		{
             Point point = Point.Empty;
             if ( list.HitObject == null )
@@ -389,7 +389,7 @@ namespace DravoTec.WinForms.Annotation
 		/// <summary>
 		/// Handles a single right click: updates the selection with the object under modification.
 		/// </summary>
-		internal bool TryCompleteMove(int X, int Y, Keys shiftState)
+		internal bool HandleRightButtonDown(int X, int Y, Keys shiftState)
 		{
 			if ( list.HitObject == null )
 				return false;
@@ -403,14 +403,14 @@ namespace DravoTec.WinForms.Annotation
 		/// <summary>
 		/// Handles a left double click: ends a captured operation or navigates to the object's hyperlink.
 		/// </summary>
-		internal bool DragMode(int X, int Y, Keys shiftState)
+		internal bool HandleLeftDoubleClick(int X, int Y, Keys shiftState)
 		{
 			// A double click during capture clears that single flag bit and completes the creation
 			// through the normal mouse-up path.
 			if ((list.HitState & HitFlag.Capture) == HitFlag.Capture)
 			{
 				list.HitState &= ~HitFlag.Capture;
-				this.TryCreateObjectAt(X, Y, shiftState);
+				this.HandleLeftButtonUp(X, Y, shiftState);
 				return true;
 			}
 			return this.HitTestNavigateToHyperlink(list.HitObject, false);
@@ -419,7 +419,7 @@ namespace DravoTec.WinForms.Annotation
 		/// <summary>
 		/// Handles a right double click.
 		/// </summary>
-		internal bool HasSelection(int X, int Y, Keys shiftState)
+		internal bool HandleRightDoubleClick(int X, int Y, Keys shiftState)
 		{
 			if ( list.HitObject != null )
 				return true;
@@ -460,9 +460,9 @@ namespace DravoTec.WinForms.Annotation
 			    Keys keydata = e.KeyData;								// full data
 			    Keys keycode = e.KeyCode;								// just key
 			    bool ctrlPressed = false;
-                AnnotationObject proto;
+                AnnotationObject created;
 
-			    Point mouseCorrd = Point.Empty;
+			    Point mousePoint = Point.Empty;
 
 			    // Any combination that includes Ctrl counts, so Ctrl+Shift+C also copies.
 			    if ((keydata & Keys.Control) != 0)
@@ -473,14 +473,14 @@ namespace DravoTec.WinForms.Annotation
 				    case Keys.Insert:		// INSERT
 					    // Need to convert to client corrds in case we're in seperate window.
 					    Control control = (Control)this.Container.Window;
-					    mouseCorrd = control.PointToClient(Control.MousePosition);
+					    mousePoint = control.PointToClient(Control.MousePosition);
 
 					    // Keyboard insertion uses a fixed 50x50 size, since there is no drag to
 					    // give the size.
-					    if ((proto = list.CreateObject(list.AnnotationType, mouseCorrd.X, mouseCorrd.Y, 50, 50)) != null)
+					    if ((created = list.CreateObject(list.AnnotationType, mousePoint.X, mousePoint.Y, 50, 50)) != null)
 					    {
-						    OnObjectCreated( new AnnotationEventArgs( proto ) );
-						    list.UpdateSelection( proto, false, false );
+						    OnObjectCreated( new AnnotationEventArgs( created ) );
+						    list.UpdateSelection( created, false, false );
 						    OnSelectionChanged();
 						    m_toolBar.UpdateCommandStates();
 					    }
@@ -497,8 +497,8 @@ namespace DravoTec.WinForms.Annotation
 				    case Keys.Escape:	// ESCAPE
 					    // Escape ends the drag at the origin with a cancel flag; the point itself
 					    // is not meaningful here.
-					    mouseCorrd.X = mouseCorrd.Y = 0;
-					    if ( list.EndDrag( mouseCorrd, false, true ) )
+					    mousePoint.X = mousePoint.Y = 0;
+					    if ( list.EndDrag( mousePoint, false, true ) )
 						    return true;
 					    return false;
 				    case Keys.C:		// CTRL+C
