@@ -12,14 +12,14 @@ namespace DravoTec.WinForms.Annotation {
 		internal System.Type AnnotationType;
 		internal Color FillColor;
 		internal Color BorderColor;
-		internal bool IsDragEnabled;
+		internal bool UIEnabled;
 		internal Point DragOrigin;
 		internal Point LastPoint;
 		internal HitFlag HitState;
 		internal AnnotationObject HitObject;
 		Cursor[] cursorArray;
 		Rectangle annLastArea;
-		bool selectionPlacesAllocated;
+		bool hasMoved;
 		bool isMouseDown;
 		Rectangle selectionInvalidationRect;
 		Rectangle paintAreaRectangle;
@@ -51,7 +51,7 @@ namespace DravoTec.WinForms.Annotation {
 			Selection = new SelectionList(annotations);
 			annLastArea = Rectangle.Empty;
 			CurrentAttachMode = AttachMode.Point;
-			IsDragEnabled = false;
+			UIEnabled = false;
 		}
 		public AnnotationList() : this(null) { }
 
@@ -221,7 +221,7 @@ namespace DravoTec.WinForms.Annotation {
 			if (paintDrawingObjectsFirst)
 				return;
 
-			if (IsDragEnabled && !drawAll) {
+			if (UIEnabled && !drawAll) {
 				foreach (AnnotationObject ann in Selection) {
 					if (resetLastState) {
 						ann.DrawSelectionHandles(e);
@@ -281,9 +281,9 @@ namespace DravoTec.WinForms.Annotation {
 			return Selection[0].AllowsEditing();
 		}
 
-		internal void ResetSelectionState (bool invalidate) {
-			// The invalidate flag is not used; pending changes are always committed.
-			Selection.CommitAll();
+		internal void InvalidateSelection (bool invalidate) {
+			// The invalidate flag is not used; the selection is always invalidated.
+			Selection.InvalidateAll();
 		}
 
 		internal Rectangle GetSelectionBounds() {
@@ -306,9 +306,9 @@ namespace DravoTec.WinForms.Annotation {
 				ActiveObject.OnSelectedChanged(true);
 		}
 
-		internal void SelectRange(int x, int y, bool invalidate) {
+		internal void MoveSelection(int dx, int dy, bool reAttach) {
 			this.Dirty = true;
-			Selection.MoveAll(x, y, invalidate, true);
+			Selection.MoveAll(dx, dy, reAttach, true);
 		}
 
 		internal bool DeleteSelected() {
@@ -320,16 +320,16 @@ namespace DravoTec.WinForms.Annotation {
 				HitState = HitFlag.NoHit;
 				HitObject = null;
 			}
-			ResetSelectionState(true);
+			InvalidateSelection(true);
 			foreach (AnnotationObject ob in Selection)
 				Remove(ob);
 			Selection.Clear();
 			return true;
 		}
 
-		internal void SelectWithFlags(int Width, int Height, bool Invalidate, HitFlag hitFlag) {
+		internal void ResizeSelection(int dx, int dy, bool reAttach, HitFlag boundary) {
 			this.Dirty = true;
-			Selection.HitTestAll(Width, Height, Invalidate, hitFlag);
+			Selection.ResizeAll(dx, dy, reAttach, boundary);
 		}
 
 		internal void GroupSelected () {
@@ -358,27 +358,27 @@ namespace DravoTec.WinForms.Annotation {
 			if (!CanEditSingleSelection())
 				return;
 			this.Dirty = true;
-			ResetSelectionState(true);
+			InvalidateSelection(true);
 			AnnotationObject group = Selection[0];
 			AnnotationGroup grp = (AnnotationGroup) group;
 			ClearActiveObject();
 
-			// The members go back into the selection, and SetListState then adds them to the list
-			// and marks them selected.
+			// The members go back into the selection, and AddSelectionToList then adds them to the
+			// list and marks them selected.
 			foreach (AnnotationObject value in grp.selectedObjects)
 				Selection.Add (value);
 
 			List.Remove(grp);
-			ResetSelectionState(true);
-			SetListState(true);
-			ResetSelectionState(true);
+			InvalidateSelection(true);
+			AddSelectionToList(true);
+			InvalidateSelection(true);
 		}
 
 		/// <summary>
 		/// Moves the selected objects to the end of the list, which brings them to the front when
 		/// drawn; the order of the others is kept.
 		/// </summary>
-		internal void SyncListWithSelection() {
+		internal void BringSelectionToFront() {
 			ArrayList list = new ArrayList(Count);
 
 			foreach (AnnotationObject value in List) {
@@ -393,14 +393,14 @@ namespace DravoTec.WinForms.Annotation {
 			foreach (object value in Selection)
 				List.Add(value);
 
-			ResetSelectionState(false);
+			InvalidateSelection(false);
 		}
 
 		/// <summary>
 		/// Moves the selected objects to the start of the list, sending them to the back when
 		/// drawn.
 		/// </summary>
-		internal void SyncSelectionWithList() {
+		internal void SendSelectionToBack() {
 			ArrayList list = new ArrayList(Count);
 
 			foreach (AnnotationObject value in List) {
@@ -415,7 +415,7 @@ namespace DravoTec.WinForms.Annotation {
 			foreach (object value in list)
 				List.Add (value);
 
-			ResetSelectionState(false);
+			InvalidateSelection(false);
 		}
 
 		internal void SetPaletteColor(int imgIndex, bool fill) {
@@ -430,7 +430,7 @@ namespace DravoTec.WinForms.Annotation {
 				this.BorderColor = cl;
 				this.Selection.SetAttribute(StdAttr.BorderColor, 0, cl);
 			}
-			ResetSelectionState (true);
+			InvalidateSelection (true);
 		}
 
 		internal AnnotationObject HitTest(Point p, ref HitFlag flag) {
@@ -525,7 +525,7 @@ namespace DravoTec.WinForms.Annotation {
 			return true;
 		}
 
-		internal void SetListState(bool select) {
+		internal void AddSelectionToList(bool select) {
 			this.Dirty = true;
 			foreach (AnnotationObject ann in Selection) {
 				if (select)
@@ -554,7 +554,7 @@ namespace DravoTec.WinForms.Annotation {
 				HitState |= HitFlag.Multi;
 
 			isMouseDown = true;
-			selectionPlacesAllocated = false;
+			hasMoved = false;
 			DragOrigin = LastPoint = p;
 			selectionInvalidationRect = GetSelectionBounds();
 
@@ -578,21 +578,21 @@ namespace DravoTec.WinForms.Annotation {
 				g = new GraphicsEx(Container.CreateGraphics());
 				// The outline drawn on the previous move is painted again before the selection
 				// changes, presumably an XOR-style erase, so only the current outline remains.
-				if (selectionPlacesAllocated)
-					Selection.PaintAll(g);
+				if (hasMoved)
+					Selection.DrawDragFrames(g);
 
 				// the new size is indicated by the mouse position
 				ComputeDragSize(ref newSize, p, HitState, isMulti);
 
 				if ((HitState & HitFlag.Move) == HitFlag.Move)
-					SelectRange(newSize.Width, newSize.Height, false);
+					MoveSelection(newSize.Width, newSize.Height, false);
 				else
-					SelectWithFlags(newSize.Width, newSize.Height, false, HitState);
+					ResizeSelection(newSize.Width, newSize.Height, false, HitState);
 
-				Selection.PaintAll(g);
+				Selection.DrawDragFrames(g);
 				g.Dispose();
 
-				selectionPlacesAllocated = true;
+				hasMoved = true;
 				LastPoint = p;
 				return true;
 			}
@@ -626,7 +626,7 @@ namespace DravoTec.WinForms.Annotation {
 			isMouseDown = false;
 
 			// No movement happened, so the press was a click and only the selection changes.
-			if (!selectionPlacesAllocated) {
+			if (!hasMoved) {
 				UpdateSelection(HitObject, (HitState & HitFlag.Multi) == HitFlag.Multi, (HitState & HitFlag.Select) == HitFlag.Select);
 				return true;
 			}
@@ -637,23 +637,23 @@ namespace DravoTec.WinForms.Annotation {
 				ComputeDragSize(ref newSize, p, HitState, isMulti);
 
 				if ((HitState & HitFlag.Move) == HitFlag.Move)
-					SelectRange(newSize.Width, newSize.Height, true);
+					MoveSelection(newSize.Width, newSize.Height, true);
 				else
-					SelectWithFlags(newSize.Width, newSize.Height, true, HitState);
+					ResizeSelection(newSize.Width, newSize.Height, true, HitState);
 
-				ResetSelectionState(false);
+				InvalidateSelection(false);
 				Container.Invalidate(selectionInvalidationRect);
 				return true;
 			}
 
 			GraphicsEx g = new GraphicsEx(Container.CreateGraphics());
-			Selection.PaintAll(g);
+			Selection.DrawDragFrames(g);
 			g.Dispose();
 
 			// When capture ends while an annotation type is set, the object being created is
 			// removed.
 			if (AnnotationType == null)
-				SelectRange(0, 0, true);
+				MoveSelection(0, 0, true);
 			else
 				DeleteSelected();
 			return true;

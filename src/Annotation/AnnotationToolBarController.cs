@@ -129,11 +129,11 @@ namespace DravoTec.WinForms.Annotation
                     return;
 
                 case AnnCommandID.BringToFront:
-                    this.annotations.List.SyncListWithSelection();
+                    this.annotations.List.BringSelectionToFront();
                     return;
 
                 case AnnCommandID.SendToBack:
-                    this.annotations.List.SyncSelectionWithList();
+                    this.annotations.List.SendSelectionToBack();
                     return;
 
                 case AnnCommandID.Group:
@@ -149,27 +149,27 @@ namespace DravoTec.WinForms.Annotation
                     return;
 
                 case AnnCommandID.FlipVertical:
-                    this.annotations.List.ResetSelectionState(true);
-                    this.annotations.List.Selection.ApplyState(false, -1);
-                    this.annotations.List.ResetSelectionState(false);
+                    this.annotations.List.InvalidateSelection(true);
+                    this.annotations.List.Selection.FlipAll(false, -1);
+                    this.annotations.List.InvalidateSelection(false);
                     return;
 
                 case AnnCommandID.FlipHorizontal:
-                    this.annotations.List.ResetSelectionState(true);
-                    this.annotations.List.Selection.ApplyState(true, -1);
-                    this.annotations.List.ResetSelectionState(false);
+                    this.annotations.List.InvalidateSelection(true);
+                    this.annotations.List.Selection.FlipAll(true, -1);
+                    this.annotations.List.InvalidateSelection(false);
                     return;
 
                 case AnnCommandID.RotateRight:
-                    this.annotations.List.ResetSelectionState(true);
-                    this.annotations.List.Selection.ApplyPoint(true, Point.Empty);
-                    this.annotations.List.ResetSelectionState(false);
+                    this.annotations.List.InvalidateSelection(true);
+                    this.annotations.List.Selection.RotateAll(true, Point.Empty);
+                    this.annotations.List.InvalidateSelection(false);
                     return;
 
                 case AnnCommandID.RotateLeft:
-                    this.annotations.List.ResetSelectionState(true);
-                    this.annotations.List.Selection.ApplyPoint(false, Point.Empty);
-                    this.annotations.List.ResetSelectionState(false);
+                    this.annotations.List.InvalidateSelection(true);
+                    this.annotations.List.Selection.RotateAll(false, Point.Empty);
+                    this.annotations.List.InvalidateSelection(false);
                     return;
 
                 case AnnCommandID.Detach:
@@ -199,7 +199,7 @@ namespace DravoTec.WinForms.Annotation
                         // The sub-item index is zero-based and widths start at 1, so index 2 gives
                         // a 3-pixel border.
                         this.annotations.List.Selection.SetAttribute(StdAttr.BorderWidth, 0, e.nID2 + 1);
-                        this.annotations.List.ResetSelectionState(true);
+                        this.annotations.List.InvalidateSelection(true);
                     }
                     else if (e.nNotify == CommandEventNotify.GetSize)
                     {
@@ -214,7 +214,7 @@ namespace DravoTec.WinForms.Annotation
                         // As in DrawBorderSample, the sub-item index is taken as the DashStyle
                         // value.
                         this.annotations.List.Selection.SetAttribute(StdAttr.BorderStyle, 0, (DashStyle) e.nID2);
-                        this.annotations.List.ResetSelectionState(true);
+                        this.annotations.List.InvalidateSelection(true);
                     }
                     else if (e.nNotify == CommandEventNotify.GetSize)
                     {

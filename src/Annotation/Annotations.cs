@@ -92,7 +92,7 @@ namespace DravoTec.WinForms.Annotation
       // load they land in the newly read list.
       fileMap.Serialize("DefaultFillColor", ref list.FillColor);
       fileMap.Serialize("DefaultBorderColor", ref list.BorderColor);
-      fileMap.Serialize("Enabled", ref list.IsDragEnabled, false);
+      fileMap.Serialize("Enabled", ref list.UIEnabled, false);
       m_toolBar.SerializeLayout(isWriting, fileMap);
       // The caller's file version is put back before returning, so the fields serialized after
       // this extension are unaffected by the version used here.
@@ -165,7 +165,7 @@ namespace DravoTec.WinForms.Annotation
 		{
 			if (m_chart != null)
 			{
-				if (list.IsDragEnabled)
+				if (list.UIEnabled)
 				{
                     m_toolBar.AddToggleCommand(privateColl);
 				}
@@ -214,7 +214,7 @@ namespace DravoTec.WinForms.Annotation
 		{
 			// With editing off, only a left click is handled, and only to follow the hyperlink of
 			// the object under the cursor.
-			if (!list.IsDragEnabled)
+			if (!list.UIEnabled)
 			{
 				if (e.Button == MouseButtons.Left)
 				{
@@ -246,7 +246,7 @@ namespace DravoTec.WinForms.Annotation
 		}
 		bool IMouseX.MouseUp(MouseEventArgs e)
 		{
-			if (!list.IsDragEnabled)
+			if (!list.UIEnabled)
 				return false;
 			Keys shiftState = Control.ModifierKeys;
 			bool result = false;
@@ -266,7 +266,7 @@ namespace DravoTec.WinForms.Annotation
 			AnnotationObject found = HitTest(e.X, e.Y);
 			// The edit path runs when nothing is under the cursor or the object under it may be
 			// moved or modified; locked objects fall through to hyperlink handling.
-			if (list.IsDragEnabled && (found == null || found.AllowModify || found.AllowMove))
+			if (list.UIEnabled && (found == null || found.AllowModify || found.AllowMove))
 			{
 				OnMouseMove(e);
 				Keys keyData = Control.ModifierKeys;
@@ -455,7 +455,7 @@ namespace DravoTec.WinForms.Annotation
 		#region IKeyboardX members
 		bool IKeyboardX.KeyDown(KeyEventArgs e)
 		{
-            if ( list.IsDragEnabled )
+            if ( list.UIEnabled )
             {
 			    Keys keydata = e.KeyData;								// full data
 			    Keys keycode = e.KeyCode;								// just key
@@ -649,10 +649,10 @@ namespace DravoTec.WinForms.Annotation
 		[DefaultValue(false)]
 		public bool EnableUI
 		{
-            get { return list.IsDragEnabled; }
+            get { return list.UIEnabled; }
 			set 
 			{ 
-                list.IsDragEnabled = value;
+                list.UIEnabled = value;
                 m_toolBar.UpdateCommandStates();
 			}
 		}

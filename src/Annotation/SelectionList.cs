@@ -9,21 +9,21 @@ namespace DravoTec.WinForms.Annotation {
 	public class SelectionList : AnnotationListBase{
 		public SelectionList(Annotations annotations) : base(annotations) {}
 
-		internal void CommitAll() {
+		internal void InvalidateAll() {
 			foreach (AnnotationObject annotation in this) {
 				annotation.InvalidateArea();
 			}
 		}
 		
-		internal object GetAttribute(StdAttr annotationType, int dummy) {
+		internal object GetAttribute(StdAttr attr, int index) {
 			// Only the first selected item is read, so the list must not be empty.
 			AnnotationObject item = this[0];
-			return item.GetAttribute(annotationType, dummy);
+			return item.GetAttribute(attr, index);
 		}
 
-		internal void SetAttribute(StdAttr annotationType, int dummy, object o) {
+		internal void SetAttribute(StdAttr attr, int index, object value) {
 			foreach (AnnotationObject annotation in this) {
-				annotation.SetAttribute(annotationType, dummy, o);
+				annotation.SetAttribute(attr, index, value);
 			}
 		}
 
@@ -37,24 +37,24 @@ namespace DravoTec.WinForms.Annotation {
 			Rectangle bounds;
 			// Empty rectangles are not combined in the union. An invisible-only or empty selection
 			// returns Rectangle.Empty.
-			Rectangle nullRect = Rectangle.Empty;
+			Rectangle union = Rectangle.Empty;
 			foreach (AnnotationObject annotation in this) {
 				if (annotation.Visible) {
 					bounds = annotation.Bounds;
-					if (nullRect.IsEmpty) {
-						nullRect = bounds;
+					if (union.IsEmpty) {
+						union = bounds;
 					}
 					else {
-						nullRect = Rectangle.Union(nullRect, bounds);
+						union = Rectangle.Union(union, bounds);
 					}
 				}
 			}
-			return nullRect;
+			return union;
 		}
 		
-		internal void MoveAll(int dx, int dy, bool bPercent, bool bDrag) {
+		internal void MoveAll(int dx, int dy, bool reAttach, bool repaint) {
 			foreach (AnnotationObject annotation in this) {
-				annotation.MoveBy(dx, dy, bPercent, bDrag);
+				annotation.MoveBy(dx, dy, reAttach, repaint);
 			}
 		}
 		
@@ -64,7 +64,7 @@ namespace DravoTec.WinForms.Annotation {
 			}
 		}
 		
-		internal  void PaintAll(IGraphicsEx gx) {
+		internal  void DrawDragFrames(IGraphicsEx gx) {
 			// A security exception while drawing drag frames is swallowed, so any remaining frames
 			// are skipped silently.
 			try {
@@ -76,22 +76,22 @@ namespace DravoTec.WinForms.Annotation {
 			}
 		}
 		
-		internal void ApplyState(bool v, int dummy) {
+		internal void FlipAll(bool horizontal, int pivot) {
 			foreach (AnnotationObject annotation in this) {
-				annotation.FlipBounds(v, dummy);
+				annotation.FlipBounds(horizontal, pivot);
 			}
 		}
 
-		internal void ApplyPoint(bool v, Point p) {
+		internal void RotateAll(bool clockWise, Point pivot) {
 			foreach (AnnotationObject annotation in this) {
-				annotation.RotateBounds(v, p);
+				annotation.RotateBounds(clockWise, pivot);
 			}
 		}
 
-		internal void HitTestAll(int dummy, int vrty, bool bDragHandles,
-		  HitFlag pick) {
+		internal void ResizeAll(int dx, int dy, bool reAttach,
+		  HitFlag boundary) {
 			foreach (AnnotationObject annotation in this) {
-				annotation.ResizeBy(dummy, vrty, bDragHandles, pick);
+				annotation.ResizeBy(dx, dy, reAttach, boundary);
 			}
 		}
 
