@@ -240,25 +240,25 @@ namespace DravoTec.WinForms.Annotation
 			}
 		}
 
-		internal override bool ApplyDragResize(Point factor, Point offset)
+		internal override bool ApplyScale(Point from, Point to)
 		{
 			// Save the values the drag changes so ResetBounds can restore them if the edit is
 			// cancelled.
 			this.m_tempCornerRadius = this.m_cornerRadius;
 			this.m_tempShadow = this.m_shadow;
 			this.m_tempArrow = this.m_arrow;
-			if (base.ApplyDragResize (factor, offset))
+			if (base.ApplyScale (from, to))
 			{
 				// Radius and shadow scale with the vertical factor only. The arrow origin is
 				// scaled per axis, and its size changes by the opposite amount so the far end
 				// stays put.
-				this.m_cornerRadius = this.m_cornerRadius * factor.Y / offset.Y;
-				this.m_shadow = this.m_shadow * factor.Y / offset.Y;
-				int newLeft = this.m_arrow.X * factor.X / offset.X;
+				this.m_cornerRadius = this.m_cornerRadius * from.Y / to.Y;
+				this.m_shadow = this.m_shadow * from.Y / to.Y;
+				int newLeft = this.m_arrow.X * from.X / to.X;
 				int deltaLeft = newLeft - this.m_arrow.X;
 				this.m_arrow.X = newLeft;
 				this.m_arrow.Width -= deltaLeft;
-				int newTop = this.m_arrow.Y * factor.Y / offset.Y;
+				int newTop = this.m_arrow.Y * from.Y / to.Y;
 				int deltaTop = newTop - this.m_arrow.Y;
 				this.m_arrow.Y = newTop;
 				this.m_arrow.Height -= deltaTop;

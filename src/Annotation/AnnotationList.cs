@@ -73,17 +73,17 @@ namespace DravoTec.WinForms.Annotation {
 
 		public int CurrentObjectIndex { get { return currentObjectIndex; } }
 
-		internal void ApplyAnchoring(IGraphicsEx e, Rectangle newState, bool drawAll, bool paintDrawingObjectsFirst, int currentX_px, int currentY_px) {
+		internal void PaintObjects(IGraphicsEx e, Rectangle clientRect, bool fast, bool paintBefore, int dpiX, int dpiY) {
 			int fromX = 0, fromY = 0, toX = 0, toY = 0;
 			// Both values must be non-zero to rescale from the given resolution to the screen's;
 			// otherwise from and to are equal and TranslateCoords leaves the rectangles in the
 			// current DPI.
-			if (currentX_px != 0 && currentY_px != 0) {
+			if (dpiX != 0 && dpiY != 0) {
 				Graphics g = Container.CreateGraphics();
 				toX = (int)g.DpiX;
 				toY = (int)g.DpiY;
-				fromX = currentX_px;
-				fromY = currentY_px;
+				fromX = dpiX;
+				fromY = dpiY;
 				g.Dispose();
 			} else {
 				toX = fromX = (int)e.Graphics.DpiX;
@@ -95,9 +95,9 @@ namespace DravoTec.WinForms.Annotation {
 			Point pointTo = new Point(toX, toY);
 
 			annLastArea = Rectangle.Empty;
-			// An empty newState means a full repaint: every object is drawn without clipping
+			// An empty clientRect means a full repaint: every object is drawn without clipping
 			// checks, and selection handles are drawn without intersecting the area.
-			bool resetLastState = newState.IsEmpty;
+			bool fullRepaint = clientRect.IsEmpty;
 
 			Rectangle plotAreaRectangle = Container.PlotArea;
 
@@ -106,13 +106,13 @@ namespace DravoTec.WinForms.Annotation {
 
 			// An empty paintAreaRectangle means no earlier paint, so the first pass never counts
 			// as a size change and anchoring leaves objects where they are.
-			bool clipRectChanged = paintAreaRectangle.IsEmpty ? false : !newState.Equals(paintAreaRectangle);
+			bool clipRectChanged = paintAreaRectangle.IsEmpty ? false : !clientRect.Equals(paintAreaRectangle);
 			bool plotAreaChanged = paintAreaRectangle.IsEmpty ? false : !plotAreaRectangle.Equals(paintAreaRectangle);
 
-			Rectangle areaToDraw = newState, tempDraw = plotAreaRectangle, lastDraw = paintAreaRectangle, actualDraw = drawAreaRectangle;
+			Rectangle areaToDraw = clientRect, plotToDraw = plotAreaRectangle, lastDraw = paintAreaRectangle, actualDraw = drawAreaRectangle;
 
 			AnnotationHelper.TranslateCoords(ref areaToDraw, pointTo, pointFrom);
-			AnnotationHelper.TranslateCoords(ref tempDraw, pointTo, pointFrom);
+			AnnotationHelper.TranslateCoords(ref plotToDraw, pointTo, pointFrom);
 			AnnotationHelper.TranslateCoords(ref lastDraw, pointTo, pointFrom);
 			AnnotationHelper.TranslateCoords(ref actualDraw, pointTo, pointFrom);
 
@@ -120,27 +120,27 @@ namespace DravoTec.WinForms.Annotation {
 
 			foreach (AnnotationObject ann in this) {
 				currentObjectIndex++;
-				if (ann.PaintBefore != paintDrawingObjectsFirst)
+				if (ann.PaintBefore != paintBefore)
 					continue;
 
 				bool plotAreaOnly = ann.PlotAreaOnly;
 
 				Rectangle drawArea;
-				Rectangle plotAreaTmp;
-				Rectangle oldRectleftTmp;
+				Rectangle currentArea;
+				Rectangle previousArea;
 
 				if (!plotAreaOnly) {
-					drawArea = newState;
-					plotAreaTmp = areaToDraw;
-					oldRectleftTmp = lastDraw;
+					drawArea = clientRect;
+					currentArea = areaToDraw;
+					previousArea = lastDraw;
 				} else {
 					drawArea = plotAreaRectangle;
-					plotAreaTmp = tempDraw;
+					currentArea = plotToDraw;
 					// Plot-area objects are positioned relative to the paint area, so the plot
 					// rectangle is shifted by the paint origin before comparing it with the stored
 					// drawAreaRectangle.
-					plotAreaTmp.Offset(-areaToDraw.X, -areaToDraw.Y);
-					oldRectleftTmp = actualDraw;
+					currentArea.Offset(-areaToDraw.X, -areaToDraw.Y);
+					previousArea = actualDraw;
 				}
 
 				bool rectChanged = plotAreaOnly ? plotAreaChanged : clipRectChanged;
@@ -152,32 +152,32 @@ namespace DravoTec.WinForms.Annotation {
 						if (anchor == AnchorStyles.None) {
 							// With no anchor the object keeps its centre: half the growth goes to
 							// each side, e.g. a plot 40 px taller moves Top down by 20.
-							ann.Top += (plotAreaTmp.Height - oldRectleftTmp.Height) / 2;
-							ann.Left += (plotAreaTmp.Width - oldRectleftTmp.Width) / 2;
+							ann.Top += (currentArea.Height - previousArea.Height) / 2;
+							ann.Left += (currentArea.Width - previousArea.Width) / 2;
 						} else {
 							// Anchored to both sides the object stretches by the full change;
 							// anchored to one side it moves with that edge.
 							if ((anchor & AnchorStyles.Right) != 0) {
 								if ((anchor & AnchorStyles.Left) != 0)
-									ann.Width += plotAreaTmp.Width - oldRectleftTmp.Width;
+									ann.Width += currentArea.Width - previousArea.Width;
 								else
-									ann.Left += plotAreaTmp.Width - oldRectleftTmp.Width;
+									ann.Left += currentArea.Width - previousArea.Width;
 							}
 
 							if ((anchor & AnchorStyles.Bottom) != 0) {
 								if ((anchor & AnchorStyles.Top) != 0)
-									ann.Height += plotAreaTmp.Height - oldRectleftTmp.Height;
+									ann.Height += currentArea.Height - previousArea.Height;
 								else
-									ann.Top += plotAreaTmp.Height - oldRectleftTmp.Height;
+									ann.Top += currentArea.Height - previousArea.Height;
 							}
 
 							// Only plot-area objects follow a move of the plot's left or top edge;
 							// objects relative to the whole area have a fixed origin.
 							if (plotAreaOnly) {
 								if ((anchor & AnchorStyles.Left) != 0)
-									ann.Left += plotAreaTmp.Left - oldRectleftTmp.Left;
+									ann.Left += currentArea.Left - previousArea.Left;
 								if ((anchor & AnchorStyles.Top) != 0)
-									ann.Top += plotAreaTmp.Top - oldRectleftTmp.Top;
+									ann.Top += currentArea.Top - previousArea.Top;
 							}
 						}
 					}
@@ -187,11 +187,11 @@ namespace DravoTec.WinForms.Annotation {
 					ann.MoveBy(areaToDraw.Left, areaToDraw.Top);
 				}
 
-				// A drag-resize applied only for drawing is undone by ResetBounds after the object
+				// A scale applied only for drawing is undone by ResetBounds after the object
 				// has been drawn.
-				bool resized = ann.ApplyDragResize(pointFrom, pointTo);
+				bool scaled = ann.ApplyScale(pointFrom, pointTo);
 
-				if (resetLastState) {
+				if (fullRepaint) {
 					ann.DrawObject(e);
 				} else {
 					Rectangle annBounds = ann.Bounds;
@@ -205,7 +205,7 @@ namespace DravoTec.WinForms.Annotation {
 						e.Clip = oldClip;
 				}
 
-				if (resized)
+				if (scaled)
 					ann.ResetBounds();
 
 				if (ann.AttachModeValue == AttachMode.None)
@@ -218,27 +218,27 @@ namespace DravoTec.WinForms.Annotation {
 
 			// The first pass draws only objects flagged PaintBefore; selection handles and the
 			// stored rectangles are updated only in the second pass.
-			if (paintDrawingObjectsFirst)
+			if (paintBefore)
 				return;
 
-			if (UIEnabled && !drawAll) {
+			if (UIEnabled && !fast) {
 				foreach (AnnotationObject ann in Selection) {
-					if (resetLastState) {
+					if (fullRepaint) {
 						ann.DrawSelectionHandles(e);
 					} else {
 						Rectangle annBounds = ann.Bounds;
-						Rectangle intersect = Rectangle.Intersect(newState, annBounds);
+						Rectangle intersect = Rectangle.Intersect(clientRect, annBounds);
 						if (!AnnotationHelper.IsEmpty(intersect))
 							ann.DrawSelectionHandles(e);
 					}
 				}
 			}
 
-			// The plot rectangle is saved relative to newState so the next call can compare it
+			// The plot rectangle is saved relative to clientRect so the next call can compare it
 			// with the translated actualDraw.
-			plotAreaRectangle.Offset(-newState.X, -newState.Y);
+			plotAreaRectangle.Offset(-clientRect.X, -clientRect.Y);
 			drawAreaRectangle = plotAreaRectangle;
-			paintAreaRectangle = newState;
+			paintAreaRectangle = clientRect;
 		}
 
 		internal AnnotationObject CreateObject(Type type, int x, int y, int width, int height) {

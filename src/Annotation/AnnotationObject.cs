@@ -220,7 +220,7 @@ namespace DravoTec.WinForms.Annotation
 			{
 				// Zero points leave the size alone but rebuild the elastic rectangle from its data
 				// points.
-				ApplyDragResize( new Point(0,0), new Point(0,0) );
+				ApplyScale( new Point(0,0), new Point(0,0) );
 			}
 
 			InvalidateArea();
@@ -1115,35 +1115,35 @@ namespace DravoTec.WinForms.Annotation
 			Container.Invalidate( r );
 		}
 
-		internal virtual bool ApplyDragResize( Point from, Point to )
+		internal virtual bool ApplyScale( Point from, Point to )
 		{
 			StartRect = ObjectRect;
 
-			bool modTypeChanged = ( from.X != to.X ) || ( from.Y != to.Y );
+			bool scaled = ( from.X != to.X ) || ( from.Y != to.Y );
 
 			// A drag in progress leaves ObjectRect different from CommittedRect; the rectangle is
 			// then left alone and only the change flag is reported.
 			if( !ObjectRect.Equals( CommittedRect ) )
 			{
-				return ( modTypeChanged );
+				return ( scaled );
 			}
 
 			if( AttachModeValue == AttachMode.None )
 			{
-				if( modTypeChanged )
+				if( scaled )
 				{
 					AnnotationHelper.TranslateCoords( ref ObjectRect, from, to );
 					CommitBounds( false );
 				}
 
-				return ( modTypeChanged );
+				return ( scaled );
 			}
 
 			// Attached shapes take their position from the data they are pinned to, so the
 			// rectangle is rebuilt from the attach coordinates before any scaling.
 			ObjectRect = ComputeAnchoredRect( ObjectRect );
 
-			if( modTypeChanged && AttachModeValue != AttachMode.Elastic )
+			if( scaled && AttachModeValue != AttachMode.Elastic )
 			{
 				// Scales the anchored rectangle by from.X / to.X around its centre; to.X must not
 				// be zero or this divides by zero. Both sizes use the X ratio, so aspect is kept.
@@ -1163,12 +1163,12 @@ namespace DravoTec.WinForms.Annotation
 
 			CommitBounds( false );
 
-			return ( modTypeChanged );
+			return ( scaled );
 		}
 
 		internal virtual void ResetBounds()
 		{
-			// Undoes a drag by going back to the rectangle saved at the start of ApplyDragResize.
+			// Undoes a scale by going back to the rectangle saved at the start of ApplyScale.
 			CommittedRect = ObjectRect = StartRect;
 			DisplayRect = NormalizeRect( ObjectRect );
 		}

@@ -297,23 +297,23 @@ namespace DravoTec.WinForms.Annotation
             this.ObjectRect = Rectangle.FromLTRB(x, y, num2, num4);
         }
 
-        internal override bool ApplyDragResize(Point comp, Point actual)
+        internal override bool ApplyScale(Point from, Point to)
         {
             Rectangle previous = this.ObjectRect;
-            bool flag = base.ApplyDragResize(comp, actual);
+            bool scaled = base.ApplyScale(from, to);
             if (this.m_vertices != null)
             {
-                if (flag)
+                if (scaled)
                 {
                     // Vertices are backed up before scaling so ResetBounds can restore them.
                     this.m_undoBackup = new Point[this.m_vertices.Length];
                     this.m_vertices.CopyTo(this.m_undoBackup, 0);
-                    for (int num2 = 0; num2 < this.m_numVertex; num2++)
+                    for (int i = 0; i < this.m_numVertex; i++)
                     {
-                        // Scales by comp / actual with integer division, so coordinates are
-                        // truncated; a zero actual.X or actual.Y would throw.
-                        this.m_vertices[num2].X = (this.m_vertices[num2].X * comp.X) / actual.X;
-                        this.m_vertices[num2].Y = (this.m_vertices[num2].Y * comp.Y) / actual.Y;
+                        // Scales by from / to with integer division, so coordinates are
+                        // truncated; a zero to.X or to.Y would throw.
+                        this.m_vertices[i].X = (this.m_vertices[i].X * from.X) / to.X;
+                        this.m_vertices[i].Y = (this.m_vertices[i].Y * from.Y) / to.Y;
                     }
                 }
                 else if (this.AttachModeValue != AttachMode.None)
@@ -325,7 +325,7 @@ namespace DravoTec.WinForms.Annotation
                     }
                 }
             }
-            return flag;
+            return scaled;
         }
 
         internal override void ResetBounds()

@@ -301,20 +301,20 @@ namespace DravoTec.WinForms.Annotation
 			base.RotateBounds(clockwise, center);
 		}
 
-		internal override bool ApplyDragResize(Point oldSize, Point newSize)
+		internal override bool ApplyScale(Point from, Point to)
 		{
-			bool b = base.ApplyDragResize(oldSize, newSize);
-			if (b)
+			bool scaled = base.ApplyScale(from, to);
+			if (scaled)
 			{
 				Font current = MyFont;
 				// The font only shrinks when the height grows. Point sizes become pixels at 96/72,
-				// then scale by oldSize.Y/newSize.Y. For example, 12pt going from 20 to 40 gives
+				// then scale by from.Y/to.Y. For example, 12pt going from 20 to 40 gives
 				// 16px * 0.5 = 8px.
 				if ((current.Unit != System.Drawing.GraphicsUnit.Pixel) &&
-					(oldSize.Y < newSize.Y))
+					(from.Y < to.Y))
 				{
 					Font f = new Font(current.FontFamily,
-						current.SizeInPoints * 96.0f / 72.0f * oldSize.Y / newSize.Y,
+						current.SizeInPoints * 96.0f / 72.0f * from.Y / to.Y,
 						current.Style, GraphicsUnit.Pixel, current.GdiCharSet, current.GdiVerticalFont);
 					// The replaced font, null for the owner's default, is kept so that ResetBounds
 					// can bring it back and dispose of the scaled one.
@@ -323,7 +323,7 @@ namespace DravoTec.WinForms.Annotation
 					fontScaled = true;
 				}
 			}
-			return b;
+			return scaled;
 		}
 
 		internal override void ResetBounds()

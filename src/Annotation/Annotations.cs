@@ -194,14 +194,14 @@ namespace DravoTec.WinForms.Annotation
 		}
         bool IPaintX.PaintBefore(IGraphicsEx g, Rectangle clientRect, bool fast, int seriesDataNum, int seriesTotal )
 		{
-            // Anchoring runs twice per paint, once before the chart is drawn (true) and once after
+            // The objects are painted in two passes, before the chart is drawn (true) and after it
             // (false).
-            list.ApplyAnchoring(g, clientRect, fast, true, seriesDataNum, seriesTotal );
+            list.PaintObjects(g, clientRect, fast, true, seriesDataNum, seriesTotal );
 			return false;
 		}
         bool IPaintX.PaintAfter(IGraphicsEx g, Rectangle clientRect, bool fast, int seriesDataNum, int seriesTotal )
 		{
-            list.ApplyAnchoring(g, clientRect, fast, false, seriesDataNum, seriesTotal);
+            list.PaintObjects(g, clientRect, fast, false, seriesDataNum, seriesTotal);
 			return false;
 		}
 		bool IPaintX.PaintRecalc(IGraphicsEx g, Rectangle clientRect, bool fast)
