@@ -12,7 +12,7 @@ namespace DravoTec.WinForms.Annotation
         private int m_numVertex;
         private int m_currIdx;
         private Point m_currVertexPos;
-        private bool m_polyIsFinal;
+        private bool m_drawing;
         private int m_sizeVertices;
         private bool m_closed;
         private Point[] m_vertices;
@@ -39,7 +39,7 @@ namespace DravoTec.WinForms.Annotation
             {
                 if (base.Selected)
                 {
-                    if (!this.m_polyIsFinal)
+                    if (!this.m_drawing)
                     {
                         if ((this.EnableFlags & LevelKind.Move) == LevelKind.Move)
                         {
@@ -64,7 +64,7 @@ namespace DravoTec.WinForms.Annotation
 
         internal override void DrawSelectionHandles(IGraphicsEx gx)
         {
-            if (!this.m_polyIsFinal)
+            if (!this.m_drawing)
             {
                 for (int i = 0; i < this.m_numVertex; i++)
                 {
@@ -74,7 +74,7 @@ namespace DravoTec.WinForms.Annotation
             }
         }
 
-        internal override void MoveBy(int deltaX, int deltaY, bool disableLimits, bool disableBounds)
+        internal override void MoveBy(int deltaX, int deltaY, bool reAttach, bool repaint)
         {
             if (this.m_vertices != null)
             {
@@ -93,7 +93,7 @@ namespace DravoTec.WinForms.Annotation
             }
             // The base rectangle is moved after the vertices, since the offset above reads the
             // rectangles before the base changes them.
-            base.MoveBy(deltaX, deltaY, disableLimits, disableBounds);
+            base.MoveBy(deltaX, deltaY, reAttach, repaint);
         }
 
         internal override HitFlag HitTestExtra(int x, int y)
@@ -114,12 +114,12 @@ namespace DravoTec.WinForms.Annotation
             return HitFlag.Capture;
         }
 
-        internal override void ResizeBy(int deltaX, int deltaY, bool isXneg, HitFlag captHitFlag, bool disableBounds)
+        internal override void ResizeBy(int deltaX, int deltaY, bool reAttach, HitFlag boundary, bool repaint)
         {
             // With no vertices yet, the shape is treated as still being drawn.
             if (this.m_numVertex == 0)
             {
-                this.m_polyIsFinal = true;
+                this.m_drawing = true;
             }
             if (this.m_currIdx < 0)
             {
@@ -128,30 +128,30 @@ namespace DravoTec.WinForms.Annotation
             // Each resize step starts from the position saved at capture time, so deltaX and
             // deltaY are totals since the drag began, not increments.
             this.m_vertices[this.m_currIdx] = this.m_currVertexPos;
-            if ((captHitFlag & HitFlag.SizeUp) == HitFlag.SizeUp)
+            if ((boundary & HitFlag.SizeUp) == HitFlag.SizeUp)
             {
                 this.m_vertices[this.m_currIdx].Y += deltaY;
             }
-            if ((captHitFlag & HitFlag.SizeDown) == HitFlag.SizeDown)
+            if ((boundary & HitFlag.SizeDown) == HitFlag.SizeDown)
             {
                 this.m_vertices[this.m_currIdx].Y += deltaY;
             }
-            if ((captHitFlag & HitFlag.SizeLeft) == HitFlag.SizeLeft)
+            if ((boundary & HitFlag.SizeLeft) == HitFlag.SizeLeft)
             {
                 this.m_vertices[this.m_currIdx].X += deltaX;
             }
-            if ((captHitFlag & HitFlag.SizeRight) == HitFlag.SizeRight)
+            if ((boundary & HitFlag.SizeRight) == HitFlag.SizeRight)
             {
                 this.m_vertices[this.m_currIdx].X += deltaX;
             }
-            // When isXneg is set and the shape is still being drawn, the trailing rubber-band
+            // When reAttach is set and the shape is still being drawn, the trailing rubber-band
             // vertex is dropped and the array is trimmed to the exact count, which ends the
             // drawing phase.
-            if (isXneg)
+            if (reAttach)
             {
-                if (this.m_polyIsFinal)
+                if (this.m_drawing)
                 {
-                    this.m_polyIsFinal = false;
+                    this.m_drawing = false;
                     this.m_numVertex--;
                     this.m_sizeVertices = this.m_numVertex;
                     Point[] destinationArray = new Point[this.m_sizeVertices];
@@ -159,58 +159,59 @@ namespace DravoTec.WinForms.Annotation
                     this.m_vertices = destinationArray;
                 }
                 this.EstimateBounds();
-                this.CommitBounds(disableBounds);
+                this.CommitBounds(repaint);
             }
         }
 
-        internal override void RotateBounds(bool isXneg, Point pt)
+        internal override void RotateBounds(bool clockWise, Point pivot)
         {
             Point vertex;
-            if (pt.IsEmpty)
+            if (pivot.IsEmpty)
             {
                 Rectangle actual = this.ObjectRect;
                 // With no pivot given, the rectangle centre is used, rounded up: Left 0 and Right
                 // 9 give (0 + 9 + 1) / 2 = 5.
-                pt.X = (actual.Left + actual.Right + 1) / 2;
-                pt.Y = (actual.Top + actual.Bottom + 1) / 2;
+                pivot.X = (actual.Left + actual.Right + 1) / 2;
+                pivot.Y = (actual.Top + actual.Bottom + 1) / 2;
             }
             for (int i = 0; i < this.m_numVertex; i++)
             {
                 vertex = this.m_vertices[i];
-                // Turns each vertex a quarter turn about pt; isXneg picks the direction. For pt
-                // (0,0) and vertex (2,1), the non-negated branch gives (1,-2).
-                this.m_vertices[i].X = pt.X + (isXneg ? -(vertex.Y - pt.Y) : (vertex.Y - pt.Y));
-                this.m_vertices[i].Y = pt.Y - (isXneg ? -(vertex.X - pt.X) : (vertex.X - pt.X));
+                // Turns each vertex a quarter turn about pivot; clockWise picks the direction. For
+                // pivot (0,0) and vertex (2,1), the counter-clockwise branch gives (1,-2).
+                this.m_vertices[i].X = pivot.X + (clockWise ? -(vertex.Y - pivot.Y) : (vertex.Y - pivot.Y));
+                this.m_vertices[i].Y = pivot.Y - (clockWise ? -(vertex.X - pivot.X) : (vertex.X - pivot.X));
             }
             this.ReapplyBounds();
         }
 
-        internal override void FlipBounds(bool toLeft, int angle)
+        internal override void FlipBounds(bool horizontal, int pivot)
         {
-            base.FlipBounds(toLeft, angle);
-            Point point = Point.Empty;
-            // A non-negative angle is used as both pivot coordinates; a negative one mirrors about
+            base.FlipBounds(horizontal, pivot);
+            Point center = Point.Empty;
+            // A non-negative pivot is used as both centre coordinates; a negative one mirrors about
             // the rectangle centre, as the base flip does in place.
-            if (angle >= 0)
+            if (pivot >= 0)
             {
-                point.X = point.Y = angle;
+                center.X = center.Y = pivot;
             }
             else
             {
                 Rectangle rectangle = this.ObjectRect;
-                point.X = (rectangle.Left + rectangle.Right) / 2;
-                point.Y = (rectangle.Top + rectangle.Bottom) / 2;
+                center.X = (rectangle.Left + rectangle.Right) / 2;
+                center.Y = (rectangle.Top + rectangle.Bottom) / 2;
             }
             for (int i = 0; i < this.m_numVertex; i++)
             {
-                // toLeft mirrors vertically and otherwise horizontally; x becomes 2 * pivot - x.
-                if (!toLeft)
+                // horizontal mirrors the y coordinates and otherwise the x ones; x becomes
+                // 2 * center - x.
+                if (!horizontal)
                 {
-                    this.m_vertices[i].X = point.X - (this.m_vertices[i].X - point.X);
+                    this.m_vertices[i].X = center.X - (this.m_vertices[i].X - center.X);
                 }
                 else
                 {
-                    this.m_vertices[i].Y = point.Y - (this.m_vertices[i].Y - point.Y);
+                    this.m_vertices[i].Y = center.Y - (this.m_vertices[i].Y - center.Y);
                 }
             }
         }
@@ -219,7 +220,7 @@ namespace DravoTec.WinForms.Annotation
         {
             if (this.m_numVertex > 1)
             {
-                if (this.m_polyIsFinal)
+                if (this.m_drawing)
                 {
                     // While the shape is being drawn, only the segment ending at the moving vertex
                     // is painted; m_currIdx is at least 1 here because the first click adds two
@@ -264,7 +265,7 @@ namespace DravoTec.WinForms.Annotation
             }
             // The closing edge is drawn only for a closed, finished shape with at least three
             // vertices, matching what IntPaint fills.
-            if (this.m_closed && (this.m_numVertex > 2) && !this.m_polyIsFinal)
+            if (this.m_closed && (this.m_numVertex > 2) && !this.m_drawing)
             {
                 start = window.PointToScreen(this.m_vertices[last]);
                 end = window.PointToScreen(this.m_vertices[0]);
@@ -283,18 +284,18 @@ namespace DravoTec.WinForms.Annotation
                 this.ObjectRect = Rectangle.Empty;
                 return;
             }
-            int x = this.m_vertices[0].X;
-            int num2 = x;
-            int y = this.m_vertices[0].Y;
-            int num4 = y;
-            for (int num5 = 1; num5 < this.m_numVertex; num5++)
+            int left = this.m_vertices[0].X;
+            int right = left;
+            int top = this.m_vertices[0].Y;
+            int bottom = top;
+            for (int i = 1; i < this.m_numVertex; i++)
             {
-                x = Math.Min(x, this.m_vertices[num5].X);
-                num2 = Math.Max(num2, this.m_vertices[num5].X);
-                y = Math.Min(y, this.m_vertices[num5].Y);
-                num4 = Math.Max(num4, this.m_vertices[num5].Y);
+                left = Math.Min(left, this.m_vertices[i].X);
+                right = Math.Max(right, this.m_vertices[i].X);
+                top = Math.Min(top, this.m_vertices[i].Y);
+                bottom = Math.Max(bottom, this.m_vertices[i].Y);
             }
-            this.ObjectRect = Rectangle.FromLTRB(x, y, num2, num4);
+            this.ObjectRect = Rectangle.FromLTRB(left, top, right, bottom);
         }
 
         internal override bool ApplyScale(Point from, Point to)
@@ -339,9 +340,9 @@ namespace DravoTec.WinForms.Annotation
             }
             else
             {
-                Rectangle actual = this.StartRect;
-                Rectangle rectangle2 = this.DisplayRect;
-                this.MoveBy(actual.X - rectangle2.X, actual.Y - rectangle2.Y, true, false);
+                Rectangle start = this.StartRect;
+                Rectangle display = this.DisplayRect;
+                this.MoveBy(start.X - display.X, start.Y - display.Y, true, false);
             }
             this.m_undoBackup = null;
         }
