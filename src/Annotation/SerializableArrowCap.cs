@@ -39,31 +39,31 @@ namespace DravoTec.WinForms.Annotation
 
 			// Each property is copied into a local and then written back, because properties
 			// cannot be passed by ref. The write-back also applies the loaded value.
-			float ba = this.arrowCap.BaseInset;
-			pers.Serialize("BaseInset", ref ba, 1.0f);
-			this.arrowCap.BaseInset = ba;
+			float baseInset = this.arrowCap.BaseInset;
+			pers.Serialize("BaseInset", ref baseInset, 1.0f);
+			this.arrowCap.BaseInset = baseInset;
 
-			bool ac = this.arrowCap.Filled;
-			pers.Serialize("Filled", ref ac, true);
-			this.arrowCap.Filled = ac;
+			bool filled = this.arrowCap.Filled;
+			pers.Serialize("Filled", ref filled, true);
+			this.arrowCap.Filled = filled;
 
-			float ae = this.arrowCap.Height;
-			pers.Serialize("Height", ref ae, 5.0f);
-			this.arrowCap.Height = ae;
+			float height = this.arrowCap.Height;
+			pers.Serialize("Height", ref height, 5.0f);
+			this.arrowCap.Height = height;
 			
-			float ag = this.arrowCap.Width;
-			pers.Serialize("Width", ref ag, 5.0f);
-			this.arrowCap.Width = ag;
+			float width = this.arrowCap.Width;
+			pers.Serialize("Width", ref width, 5.0f);
+			this.arrowCap.Width = width;
 
-			float ah = this.arrowCap.MiddleInset;
-			pers.Serialize("MiddleInset", ref ah, 0.0f);
-			this.arrowCap.MiddleInset = ah;
+			float middleInset = this.arrowCap.MiddleInset;
+			pers.Serialize("MiddleInset", ref middleInset, 0.0f);
+			this.arrowCap.MiddleInset = middleInset;
 
 			this.arrowCap.StrokeJoin = (LineJoin)pers.Serialize("StrokeJoin", this.arrowCap.StrokeJoin, LineJoin.Miter);
 
-			float an = this.arrowCap.WidthScale;
-			pers.Serialize("WidthScale", ref an, 1.0f);
-			this.arrowCap.WidthScale = an;
+			float widthScale = this.arrowCap.WidthScale;
+			pers.Serialize("WidthScale", ref widthScale, 1.0f);
+			this.arrowCap.WidthScale = widthScale;
 		}
 
 		#endregion
