@@ -20,7 +20,7 @@ namespace DravoTec.WinForms.Annotation
 		internal int orientation;
 
 		private DrawTextStyles textStyles;
-		internal bool autoSized;
+		internal bool sizeToFitPending;
 
 		public AnnotationText()
 		{
@@ -31,7 +31,7 @@ namespace DravoTec.WinForms.Annotation
 			lineAlignment = StringAlignment.Near;
 			text = "Text";
 			textColor = Color.Black;
-			autoSized = false;
+			sizeToFitPending = false;
 		}
 
 		public AnnotationText(string text)
@@ -96,7 +96,7 @@ namespace DravoTec.WinForms.Annotation
 			bounds.Width = tsize.Width + BorderLine.Width * 2 + 1;
 			bounds.Height = tsize.Height + BorderLine.Width * 2 + 1;
 			ObjectRect = bounds;
-			autoSized = false;
+			sizeToFitPending = false;
 			CommitBounds(false);
 		}
 
@@ -124,12 +124,12 @@ namespace DravoTec.WinForms.Annotation
 			format.Dispose();
 		}
 
-		internal override void ResizeBy(int deltaX, int deltaY, bool proportion, HitFlag hitFlag, bool finalDrag)
+		internal override void ResizeBy(int deltaX, int deltaY, bool reAttach, HitFlag boundary, bool repaint)
 		{
 			base.ResizeBy(
-				deltaX, deltaY, proportion, hitFlag, finalDrag);
+				deltaX, deltaY, reAttach, boundary, repaint);
 			// A manual resize turns off any pending automatic sizing.
-			autoSized = false;
+			sizeToFitPending = false;
 		}
 
 		internal void UpdateEditBox()
@@ -172,7 +172,7 @@ namespace DravoTec.WinForms.Annotation
 
 			// A SizeToFit asked for while there was no owner is carried out now, since the owner
 			// supplies the Graphics used to measure.
-			if (autoSized)
+			if (sizeToFitPending)
 				SizeToFit();
 		}
 
@@ -442,11 +442,11 @@ namespace DravoTec.WinForms.Annotation
 		public void SizeToFit()
 		{
 			// With no owner there is nothing to measure with, so the request is remembered in
-			// autoSized instead.
+			// sizeToFitPending instead.
 			if (Owner != null)
 				SizeToFit(Owner.MeasureGraphics);
 			else
-				autoSized = true;
+				sizeToFitPending = true;
 		}
 
 
