@@ -167,9 +167,9 @@ namespace DravoTec.WinForms.Annotation
 			}
 		}
 
-		protected override void CommitBounds(bool fromAttach)
+		protected override void CommitBounds(bool reAttach)
 		{
-			base.CommitBounds (fromAttach);
+			base.CommitBounds (reAttach);
 			this.UpdateArrow();
 		}
 
@@ -275,10 +275,10 @@ namespace DravoTec.WinForms.Annotation
 			this.m_arrow = this.m_tempArrow;
 			base.ResetBounds ();
 		}
-		internal override void MoveBy(int deltaX, int deltaY, bool final, bool first)
+		internal override void MoveBy(int deltaX, int deltaY, bool reAttach, bool repaint)
 		{
-			base.MoveBy (deltaX, deltaY, final, first);
-			if (!final) 
+			base.MoveBy (deltaX, deltaY, reAttach, repaint);
+			if (!reAttach) 
 			{
 				this.UpdateArrow();
 			}
@@ -292,12 +292,12 @@ namespace DravoTec.WinForms.Annotation
 			this.m_arrow.Offset(deltaX, deltaY);
 		}
 
-		internal override void ResizeBy(int deltaX, int deltaY, bool anchorLeft, HitFlag direction, bool constrain)
+		internal override void ResizeBy(int deltaX, int deltaY, bool reAttach, HitFlag boundary, bool repaint)
 		{
-			base.ResizeBy (deltaX, deltaY, anchorLeft, direction, constrain);
+			base.ResizeBy (deltaX, deltaY, reAttach, boundary, repaint);
 			// A resize that crosses the anchor gives negative width or height. The tail corner is
 			// then chosen from those signs, so the tail stays at the same screen corner.
-			if (anchorLeft)
+			if (reAttach)
 			{
 				if (!this.m_useArrow)
 				{
@@ -330,9 +330,9 @@ namespace DravoTec.WinForms.Annotation
 				this.UpdateArrow();
 			}
 		}
-		internal override void RotateBounds(bool clockwise, Point pixel)
+		internal override void RotateBounds(bool clockwise, Point pivot)
 		{
-			base.RotateBounds(clockwise, pixel);
+			base.RotateBounds(clockwise, pivot);
 			if (clockwise)
 			{
 				// This relies on the BalloonTailCorner values running 0 to 3 in clockwise order,
@@ -346,9 +346,9 @@ namespace DravoTec.WinForms.Annotation
 			}
 		}
 
-		internal override void FlipBounds(bool vertical, int delta)
+		internal override void FlipBounds(bool vertical, int pivot)
 		{
-			base.FlipBounds (vertical, delta);
+			base.FlipBounds (vertical, pivot);
 			// A vertical flip swaps top and bottom; a horizontal flip swaps left and right.
 			switch(this.m_tailCorner)
 			{
@@ -368,10 +368,10 @@ namespace DravoTec.WinForms.Annotation
 			this.UpdateArrow();
 		}
 
-		internal override void SetRectangle(Rectangle rect, bool before)
+		internal override void SetRectangle(Rectangle rect, bool reApply)
 		{
-			base.SetRectangle (rect, before);
-			if (!before)
+			base.SetRectangle (rect, reApply);
+			if (!reApply)
 			{
 				this.UpdateArrow();
 			}
@@ -473,7 +473,7 @@ namespace DravoTec.WinForms.Annotation
 			{
 				// This shrinks r by the tail strip, so the arcs below go around the smaller body,
 				// and returns the three tail points in path order.
-				Point[] points = this.UpdateArrow(ref r);
+				Point[] points = this.CutTail(ref r);
 
 				for (int i = 1; i < points.Length; i++)
 				{
@@ -489,24 +489,24 @@ namespace DravoTec.WinForms.Annotation
 			arcs[3] = new ArcSegment(r.Left,	  r.Bottom-dy*2,dx*2,dy*2, 90, 90);
 
 			int count;
-			int val;
+			int corner;
 			if(this.m_useArrow)
 			{
 				count = 4;
-				val = 0;
+				corner = 0;
 			}
 			else
 			{
 				count = 3;
-				val = (int)this.m_tailCorner;
+				corner = (int)this.m_tailCorner;
 			}
 
 			// With a tail, start at the corner after the tail corner and add the other three arcs
 			// going clockwise. The tail points fill in the missing corner before the path closes.
 			for (int i =  0; i < count; i++)
 			{
-				val = (val + 1)%4;
-				arcs[val].AppendTo(path);
+				corner = (corner + 1)%4;
+				arcs[corner].AppendTo(path);
 			}
 
 			path.CloseFigure();
@@ -522,7 +522,7 @@ namespace DravoTec.WinForms.Annotation
 			path.Dispose();
 		}
 
-		Point[] UpdateArrow(ref Rectangle r)
+		Point[] CutTail(ref Rectangle r)
 		{
 			int deltax = this.m_cornerRadius * (r.Width<0? -1: 1);
 			int deltay = this.m_cornerRadius * (r.Height<0? -1: 1);
