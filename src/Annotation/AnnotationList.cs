@@ -435,7 +435,6 @@ namespace DravoTec.WinForms.Annotation {
 
 		internal AnnotationObject HitTest(Point p, ref HitFlag flag) {
 			AnnotationObject ob;
-			HitFlag vtmp, stmp;
 
 			int i;
 
@@ -443,15 +442,15 @@ namespace DravoTec.WinForms.Annotation {
 			// them; each pass goes from last to first, so the topmost object is hit first.
 			for (i = Selection.Count - 1; i >= 0; i--) {
 				ob = Selection[i];
-				flag = vtmp = ob.HitTest(p);
-				if (vtmp > 0)
+				flag = ob.HitTest(p);
+				if (flag > 0)
 					return ob;
 			}
 
 			for (i = Count - 1; i >= 0; i--) {
 				ob = this[i];
-				flag = stmp = ob.HitTestPixel(p);
-				if (stmp > 0)
+				flag = ob.HitTestPixel(p);
+				if (flag > 0)
 					return ob;
 			}
 			return null;
@@ -602,9 +601,8 @@ namespace DravoTec.WinForms.Annotation {
 				return true;
 			}
 
-			AnnotationObject annLast;
-			HitObject = annLast = HitTest (p, ref HitState);
-			if (annLast != null) {
+			HitObject = HitTest (p, ref HitState);
+			if (HitObject != null) {
 				window.Cursor = cursorArray[(int)(HitState & HitFlag.Cursor)];
 				return true;
 			}
