@@ -765,14 +765,14 @@ namespace DravoTec.WinForms.Annotation
 			Rectangle r = Rectangle.Empty;
 			// Half the signed extent of ObjectRect; stepping the handle box by it twice walks from
 			// one corner through the midpoint to the opposite corner.
-			int multiplierH = ( ObjectRect.Right - ObjectRect.Left ) / 2;
-			int multiplierV = ( ObjectRect.Bottom - ObjectRect.Top ) / 2;
+			int halfWidth = ( ObjectRect.Right - ObjectRect.Left ) / 2;
+			int halfHeight = ( ObjectRect.Bottom - ObjectRect.Top ) / 2;
 			int nwCursor = (int) HitFlag.CursorSizeNWSE;
 			int neCursor = (int) HitFlag.CursorSizeNESW;
 
 			// When exactly one of width or height is negative the rectangle is mirrored, so the
 			// diagonal corner cursors swap to keep their arrows on the visual diagonal.
-			if( ( multiplierH < 0 && multiplierV > 0 ) || ( multiplierH > 0 && multiplierV < 0 ) )
+			if( ( halfWidth < 0 && halfHeight > 0 ) || ( halfWidth > 0 && halfHeight < 0 ) )
 			{
 				SwapInts( ref nwCursor, ref neCursor );
 			}
@@ -787,49 +787,49 @@ namespace DravoTec.WinForms.Annotation
 				return( HitFlag.Size | HitFlag.SizeUp | HitFlag.SizeLeft | (HitFlag) nwCursor );
 			}
 
-			r.Offset( multiplierH, 0 );
+			r.Offset( halfWidth, 0 );
 
 			if( r.Contains( p ) )
 			{
 				return( HitFlag.Size | HitFlag.SizeUp | HitFlag.CursorSizeNS );
 			}
 
-			r.Offset( multiplierH, 0 );
+			r.Offset( halfWidth, 0 );
 
 			if( r.Contains( p ) )
 			{
 				return( HitFlag.Size | HitFlag.SizeUp | HitFlag.SizeRight | (HitFlag) neCursor );
 			}
 
-			r.Offset( 0, multiplierV );
+			r.Offset( 0, halfHeight );
 
 			if( r.Contains( p ) )
 			{
 				return( HitFlag.Size | HitFlag.SizeRight | HitFlag.CursorSizeWE );
 			}
 
-			r.Offset( 0, multiplierV );
+			r.Offset( 0, halfHeight );
 
 			if( r.Contains( p ) )
 			{
 				return( HitFlag.Size | HitFlag.SizeDown | HitFlag.SizeRight | (HitFlag) nwCursor );
 			}
 
-			r.Offset( -multiplierH, 0 );
+			r.Offset( -halfWidth, 0 );
 
 			if( r.Contains( p ) )
 			{
 				return( HitFlag.Size | HitFlag.SizeDown | HitFlag.CursorSizeNS );
 			}
 
-			r.Offset( -multiplierH, 0 );
+			r.Offset( -halfWidth, 0 );
 
 			if( r.Contains( p ) )
 			{
 				return( HitFlag.Size | HitFlag.SizeDown | HitFlag.SizeLeft | (HitFlag) neCursor );
 			}
 
-			r.Offset( 0, -multiplierV );
+			r.Offset( 0, -halfHeight );
 
 			if( r.Contains( p ) )
 			{
@@ -911,9 +911,9 @@ namespace DravoTec.WinForms.Annotation
 
 			Rectangle rect = NormalizeRect( ObjectRect );
 
-			Control memberControl = Container.Window as Control;
-			Color backColor = memberControl.BackColor;
- 			Rectangle rectClient = new Rectangle( 0, 0, memberControl.Bounds.Width, memberControl.Bounds.Height );
+			Control control = Container.Window as Control;
+			Color backColor = control.BackColor;
+ 			Rectangle rectClient = new Rectangle( 0, 0, control.Bounds.Width, control.Bounds.Height );
 			Rectangle rectContainer = Rectangle.Intersect( rect, rectClient );
 
 			if( AnnotationHelper.IsEmpty( rectContainer ) )
@@ -925,12 +925,12 @@ namespace DravoTec.WinForms.Annotation
 			if( Environment.OSVersion.Version.Major >= 6 )
 			{
 				if( !m_Painting )
-					memberControl.Refresh();
+					control.Refresh();
 				gx.DrawRectangle( Pens.Black, rect );
 				return;
 			}
 
-			rectContainer = memberControl.RectangleToScreen( rectContainer );
+			rectContainer = control.RectangleToScreen( rectContainer );
 
 			// An edge is drawn only where it lies inside the client area, so a frame clipped by
 			// the control loses its hidden sides.
@@ -1199,7 +1199,7 @@ namespace DravoTec.WinForms.Annotation
 			}
 		}
 
-		internal virtual HitFlag HitTestExtra( int xByVal, int yByVal )
+		internal virtual HitFlag HitTestExtra( int x, int y )
 		{
 			return( HitFlag.NoHit );
 		}

@@ -53,20 +53,20 @@ namespace DravoTec.WinForms.Annotation
 
 			// These ratios scale the path from its original bounds to the current object bounds.
 			// An original width of 50 stretched to 100 gives 2.
-			float pxpgX = (float)pb.Width  / (float)gb.Width;
-			float pypgY = (float)pb.Height / (float)gb.Height;
+			float scaleX = (float)pb.Width  / gb.Width;
+			float scaleY = (float)pb.Height / gb.Height;
 
 			// A zero ratio, or a zero original width or height, means nothing drawable, so
 			// painting is skipped.
-			if (pxpgX == 0) return;
-			if (pypgY == 0) return;
+			if (scaleX == 0) return;
+			if (scaleY == 0) return;
 			if ((gb.Width == 0) || (gb.Height == 0)) return;
 			
 			Matrix mx = gx.Transform;
 			// The appended transforms move the path's origin to zero, scale it, and then move it
 			// to the object position. The earlier transform is restored afterwards.
 			gx.TranslateTransform(-gb.X, -gb.Y, MatrixOrder.Append);
-			gx.ScaleTransform(pxpgX, pypgY, MatrixOrder.Append);
+			gx.ScaleTransform(scaleX, scaleY, MatrixOrder.Append);
 			gx.TranslateTransform(pb.X, pb.Y, MatrixOrder.Append);
 		   
 			gx.FillPath(FillBrush, this.m_path);

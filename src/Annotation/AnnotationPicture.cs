@@ -49,7 +49,7 @@ namespace DravoTec.WinForms.Annotation {
 			set {
 				// Setting a new picture disposes the previous image and closes its stream. A
 				// caller must not keep using an image it replaced.
-				FreeMemoryStream();
+				FreePicture();
 				m_pic = value;
 				if (value != null)
 				{
@@ -192,7 +192,7 @@ namespace DravoTec.WinForms.Annotation {
 			}
 		}
 
-		private void FreeMemoryStream() {
+		private void FreePicture() {
 			if (m_pic != null) {
 				m_pic.Dispose();
 				m_pic = null;
@@ -204,7 +204,7 @@ namespace DravoTec.WinForms.Annotation {
 		}
 
 		protected override void Dispose(bool disposing) {
-			FreeMemoryStream();
+			FreePicture();
 			base.Dispose(disposing);
 		}
 	}
