@@ -490,16 +490,16 @@ namespace DravoTec.WinForms.Annotation
             this.commands[(int) AnnCommandID.Lock].Checked = (enable & LevelKind.Move) == 0;
             if (!multipleSelected)
             {
-                AnnotationObject obj3 = this.annotations.List.Selection[0];
-                int attachedPosition = (int) obj3.AttachedPosition;
+                AnnotationObject selected = this.annotations.List.Selection[0];
+                int attachedPosition = (int) selected.AttachedPosition;
                 // Attach positions map one-to-one onto consecutive command ids starting at Detach.
                 this.commands[(int) AnnCommandID.Detach + attachedPosition].Checked = true;
                 // Width is 1-based and the list index 0-based, the reverse of the BorderWidth
                 // command.
-                this.commands[(int) AnnCommandID.BorderWidth].SubCommands.SelectedIndex = obj3.Border.Width - 1;
-                this.commands[(int) AnnCommandID.BorderStyle].SubCommands.SelectedIndex = (int) obj3.Border.Style;
-                this.commands[(int) AnnCommandID.ChangeFont].Enabled = obj3 is AnnotationText;
-                this.commands[(int) AnnCommandID.LoadPicture].Enabled = obj3 is AnnotationPicture;
+                this.commands[(int) AnnCommandID.BorderWidth].SubCommands.SelectedIndex = selected.Border.Width - 1;
+                this.commands[(int) AnnCommandID.BorderStyle].SubCommands.SelectedIndex = (int) selected.Border.Style;
+                this.commands[(int) AnnCommandID.ChangeFont].Enabled = selected is AnnotationText;
+                this.commands[(int) AnnCommandID.LoadPicture].Enabled = selected is AnnotationPicture;
             }
             ((ICommandCollection) this.commands).OnCommandChange(null, -1, -1, -1, -1);
         }
