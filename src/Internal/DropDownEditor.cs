@@ -19,17 +19,17 @@ namespace DravoTec.WinForms.Internal
                 IWindowsFormsEditorService edSvc = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
                 if (edSvc != null)
                 {
-                    ChartPickerControl genEditCtrl = new ChartPickerControl((IComponent)context.Instance);
+                    ChartPickerControl picker = new ChartPickerControl((IComponent)context.Instance);
                     // The picker is shown only when ShowComponentPicker returns true; on false the
                     // incoming value is returned untouched.
-                    if (genEditCtrl.ShowComponentPicker(context, edSvc, value))
+                    if (picker.ShowComponentPicker(context, edSvc, value))
                     {
-                        genEditCtrl.Height = 80;
-                        genEditCtrl.Visible = true;
-                        edSvc.DropDownControl(genEditCtrl);
+                        picker.Height = 80;
+                        picker.Visible = true;
+                        edSvc.DropDownControl(picker);
                         // DropDownControl blocks until the drop-down closes, so the selection is
                         // read only after the user has finished.
-                        value = genEditCtrl.SelectedComponentInstance(context, value);
+                        value = picker.SelectedComponentInstance(context, value);
                     }
                 }
             }

@@ -52,10 +52,9 @@ namespace DravoTec.WinForms.Internal
                 // go through the Chart property below.
                 properties["Chart"] = TypeDescriptor.GetProperties(this)["Chart"];
 
-                PropertyDescriptor[] ps = supportedProps;
-                for (int i = 0; i < ps.Length; i++)
+                for (int i = 0; i < supportedProps.Length; i++)
                 {
-                    PropertyDescriptor pd = ps[i];
+                    PropertyDescriptor pd = supportedProps[i];
                     // Any of the four may be absent for a given component; missing ones are
                     // skipped rather than added as null.
                     if (pd != null)
@@ -138,8 +137,7 @@ namespace DravoTec.WinForms.Internal
                 if (surrogate != null)
                 {
 
-                    IComponentChangeService ccs = null;
-                    ccs = (IComponentChangeService)parent.Site.GetService(typeof(IComponentChangeService));
+                    IComponentChangeService ccs = (IComponentChangeService)parent.Site.GetService(typeof(IComponentChangeService));
 
                     // A string value means the placeholder was chosen, which clears the link; the
                     // designer refresh runs first, while the old chart is still linked.
@@ -227,8 +225,7 @@ namespace DravoTec.WinForms.Internal
                     // Adornments assembly is loaded, so a failure there loses neither.
                     tr.ReferenceAssembly(typeof(Chart).Assembly.GetName());
                     tr.ReferenceAssembly(extensionType.Assembly.GetName());
-                    string temp = typeof(Chart).Assembly.GetName().Name;
-                    Assembly adornments = Assembly.Load(temp + ".Adornments");
+                    Assembly adornments = Assembly.Load(typeof(Chart).Assembly.GetName().Name + ".Adornments");
                     tr.ReferenceAssembly(adornments.GetName()); 
                 }
                 catch
@@ -261,8 +258,7 @@ namespace DravoTec.WinForms.Internal
                 host.Container.Add(chart);
                 host.Container.Add(extension);
             }
-            IComponent[] components = {chart, extension};
-            return components;
+            return new IComponent[] {chart, extension};
         }
     }
 }
