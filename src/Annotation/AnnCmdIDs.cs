@@ -110,6 +110,7 @@ namespace DravoTec.WinForms.Annotation
 		CursorSizeNWSE    = 4,
 		CursorSizeNESW    = 5,
 		CursorCross       = 6,
+		CursorIBeam       = 7,
 		Inside            = Select,		// A pixel of the shape was hit
 		Right             = SizeRight,
 		Bottom            = SizeDown,

@@ -205,7 +205,7 @@ namespace DravoTec.WinForms.Annotation
 			{
 				tempBounds = TextRect;
 				if (tempBounds.Contains(pp))
-					return (HitFlag)8231;
+					return HitFlag.Activate | HitFlag.Select | HitFlag.CursorIBeam;
 			}
 
 			tempBounds = DisplayRect;
