@@ -221,8 +221,8 @@ namespace DravoTec.WinForms.Annotation
 			{
 				// This reverses the tail shrink in TextRect: with factor 12 a width of 110 becomes
 				// ceil(110*12/11) = 120. A TailFactor of 1 divides by zero.
-				r.Width = (int)Math.Ceiling(r.Width * ((double)m_tailFactor/(double)(m_tailFactor-1)));
-				r.Height = (int)Math.Ceiling(r.Height * ((double)m_tailFactor/(double)(m_tailFactor-1)));
+				r.Width = (int)Math.Ceiling(r.Width * ((double)m_tailFactor/(m_tailFactor-1)));
+				r.Height = (int)Math.Ceiling(r.Height * ((double)m_tailFactor/(m_tailFactor-1)));
 			}
 			this.ObjectRect = r;
 			CommitBounds(false);

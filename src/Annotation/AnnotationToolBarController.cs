@@ -63,15 +63,15 @@ namespace DravoTec.WinForms.Annotation
             }
             // SubIndex 0 draws a 1-pixel line, SubIndex 4 a 5-pixel line, matching the width
             // stored by the BorderWidth command.
-            Pen pen = (id == AnnCommandID.BorderWidth) ? new Pen(Color.Black, (float) (e.SubIndex + 1)) : new Pen(Color.Black, 2f);
+            Pen pen = (id == AnnCommandID.BorderWidth) ? new Pen(Color.Black, e.SubIndex + 1) : new Pen(Color.Black, 2f);
             if (id != AnnCommandID.BorderWidth)
             {
                 // The sub-item index is used directly as a DashStyle value, so the list order must
                 // follow the DashStyle enumeration.
                 pen.DashStyle = (DashStyle) e.SubIndex;
             }
-            int num = (bounds.Y + bounds.Bottom) / 2;
-            e.Graphics.DrawLine(pen, bounds.X + 2, num, bounds.Right - 2, num);
+            int y = (bounds.Y + bounds.Bottom) / 2;
+            e.Graphics.DrawLine(pen, bounds.X + 2, y, bounds.Right - 2, y);
             pen.Dispose();
         }
 
@@ -250,14 +250,14 @@ namespace DravoTec.WinForms.Annotation
                         // The cast throws when the first selected object is not a picture; the
                         // empty catch ignores that and any load failure.
                         AnnotationPicture picture = (AnnotationPicture) this.annotations.List.Selection[0];
-                        OpenFileDialog dialog2 = new OpenFileDialog();
-                        dialog2.Filter = this.annotations.GetString("PictureFilter");
-                        if (dialog2.ShowDialog() == DialogResult.OK)
+                        OpenFileDialog fileDialog = new OpenFileDialog();
+                        fileDialog.Filter = this.annotations.GetString("PictureFilter");
+                        if (fileDialog.ShowDialog() == DialogResult.OK)
                         {
                             // Refresh runs before loading for the current bounds and again after,
                             // since the picture may change size.
                             picture.Refresh();
-                            Stream stream = dialog2.OpenFile();
+                            Stream stream = fileDialog.OpenFile();
                             picture.LoadFromStream(stream);
                             // In Original mode the object is resized to fit the loaded image.
                             if (picture.Mode == AnnImageMode.Original)
